@@ -1,0 +1,10 @@
+namespace ZaldeTia.Data.DataGridFiller
+{
+    /// <summary>
+    /// Horizontal alignment of a grid column's text.
+    /// </summary>
+    public enum ColumnTextAlignment
+    {
+        Left, Center, Right
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZaldeTia
+{
+    /// <summary>
+    /// Kind of change reported when data is modified.
+    /// </summary>
+    public enum DataChangeType
+    {
+        ADDITION, MODIFICATION, REMOVAL
+    }
+}

@@ -1,0 +1,121 @@
+namespace ZaldeTia.UI.Screen.Graph;
+
+partial class GraphEarningsSettingsControl
+{
+    /// <summary> 
+    /// Required designer variable.
+    /// </summary>
+    private System.ComponentModel.IContainer components = null;
+
+    /// <summary> 
+    /// Clean up any resources being used.
+    /// </summary>
+    /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing && (components != null))
+        {
+            components.Dispose();
+        }
+        base.Dispose(disposing);
+    }
+
+    #region Component Designer generated code
+    /// <summary> 
+    /// Required method for Designer support - do not modify 
+    /// the contents of this method with the code editor.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        tableLayoutPanelSettings = new System.Windows.Forms.TableLayoutPanel();
+        labelCurrency = new System.Windows.Forms.Label();
+        comboBoxCurrency = new System.Windows.Forms.ComboBox();
+        labelIntervalDiff = new System.Windows.Forms.Label();
+        checkBoxIntervalDiff = new System.Windows.Forms.CheckBox();
+        tableLayoutPanelSettings.SuspendLayout();
+        SuspendLayout();
+        // 
+        // tableLayoutPanelSettings
+        // 
+        tableLayoutPanelSettings.AutoSize = true;
+        tableLayoutPanelSettings.ColumnCount = 3;
+        tableLayoutPanelSettings.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+        tableLayoutPanelSettings.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+        tableLayoutPanelSettings.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+        tableLayoutPanelSettings.Controls.Add(labelCurrency, 0, 0);
+        tableLayoutPanelSettings.Controls.Add(comboBoxCurrency, 1, 0);
+        tableLayoutPanelSettings.Controls.Add(labelIntervalDiff, 0, 1);
+        tableLayoutPanelSettings.Controls.Add(checkBoxIntervalDiff, 1, 1);
+        tableLayoutPanelSettings.Dock = System.Windows.Forms.DockStyle.Top;
+        tableLayoutPanelSettings.Location = new System.Drawing.Point(0, 0);
+        tableLayoutPanelSettings.Name = "tableLayoutPanelSettings";
+        tableLayoutPanelSettings.RowCount = 2;
+        tableLayoutPanelSettings.RowStyles.Add(new System.Windows.Forms.RowStyle());
+        tableLayoutPanelSettings.RowStyles.Add(new System.Windows.Forms.RowStyle());
+        tableLayoutPanelSettings.Size = new System.Drawing.Size(365, 49);
+        tableLayoutPanelSettings.TabIndex = 0;
+        // 
+        // labelCurrency
+        // 
+        labelCurrency.AutoSize = true;
+        labelCurrency.Dock = System.Windows.Forms.DockStyle.Fill;
+        labelCurrency.Location = new System.Drawing.Point(3, 0);
+        labelCurrency.Name = "labelCurrency";
+        labelCurrency.Size = new System.Drawing.Size(117, 29);
+        labelCurrency.TabIndex = 0;
+        labelCurrency.Text = "Currency:";
+        labelCurrency.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+        // 
+        // comboBoxCurrency
+        // 
+        comboBoxCurrency.Dock = System.Windows.Forms.DockStyle.Fill;
+        comboBoxCurrency.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+        comboBoxCurrency.FormattingEnabled = true;
+        comboBoxCurrency.Location = new System.Drawing.Point(126, 3);
+        comboBoxCurrency.Name = "comboBoxCurrency";
+        comboBoxCurrency.Size = new System.Drawing.Size(150, 23);
+        comboBoxCurrency.TabIndex = 1;
+        // 
+        // labelIntervalDiff
+        // 
+        labelIntervalDiff.AutoSize = true;
+        labelIntervalDiff.Dock = System.Windows.Forms.DockStyle.Fill;
+        labelIntervalDiff.Location = new System.Drawing.Point(3, 29);
+        labelIntervalDiff.Name = "labelIntervalDiff";
+        labelIntervalDiff.Size = new System.Drawing.Size(117, 20);
+        labelIntervalDiff.TabIndex = 2;
+        labelIntervalDiff.Text = "Earnings per interval:";
+        labelIntervalDiff.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+        // 
+        // checkBoxIntervalDiff
+        // 
+        checkBoxIntervalDiff.AutoSize = true;
+        checkBoxIntervalDiff.Dock = System.Windows.Forms.DockStyle.Fill;
+        checkBoxIntervalDiff.Location = new System.Drawing.Point(126, 32);
+        checkBoxIntervalDiff.Name = "checkBoxIntervalDiff";
+        checkBoxIntervalDiff.Size = new System.Drawing.Size(150, 14);
+        checkBoxIntervalDiff.TabIndex = 3;
+        checkBoxIntervalDiff.UseVisualStyleBackColor = true;
+        // 
+        // GraphEarningsSettingsControl
+        // 
+        AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
+        AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        AutoSize = true;
+        Controls.Add(tableLayoutPanelSettings);
+        Name = "GraphEarningsSettingsControl";
+        Size = new System.Drawing.Size(365, 150);
+        tableLayoutPanelSettings.ResumeLayout(false);
+        tableLayoutPanelSettings.PerformLayout();
+        ResumeLayout(false);
+        PerformLayout();
+    }
+
+    #endregion
+
+    private System.Windows.Forms.TableLayoutPanel tableLayoutPanelSettings;
+    private System.Windows.Forms.Label labelCurrency;
+    private System.Windows.Forms.ComboBox comboBoxCurrency;
+    private System.Windows.Forms.Label labelIntervalDiff;
+    private System.Windows.Forms.CheckBox checkBoxIntervalDiff;
+}
