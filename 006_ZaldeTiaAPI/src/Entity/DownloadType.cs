@@ -9,5 +9,6 @@ namespace ZaldeTia.API.Entity
         TIME,
         OPEN,
         CLOSE,
+        CLOSE_SCALED_BY_CASH,
     }
 }
