@@ -188,13 +188,13 @@ namespace DBPlugin.SQLite
         /// <summary>
         /// Used by transaction rollback to undo an add. A null entity is ignored.
         /// </summary>
-        private void RemoveFromCache(Entity entity)
+        private void RemoveFromCache(Entity entity, EntityId id)
         {
             if (entity == null)
                 return;
 
             var entities = GetEntitiesFromCache(entity.GetType());
-            entities.Remove(entity.Id);
+            entities.Remove(id);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace DBPlugin.SQLite
             // child store is asked again on each call.
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.Desc, -1);
+                var temp = _childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.DESC, -1);
                 AddToCache(temp);
             }
             // With no filters, the whole cached set for this type is the starting point.
@@ -254,10 +254,10 @@ namespace DBPlugin.SQLite
                     result = result.Where(e => e.Date <= filters.DateLowerThanOrEqualTo.Value);
             }
 
-            // Ordering by Id sorts by Date in this method. Any other OrderBy value throws.
+            // Ordering by DATE sorts by Date. Any other OrderBy value throws.
             result = orderBy switch
             {
-                CurrencyHistoryEntity.OrderBy.Id => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
+                CurrencyHistoryEntity.OrderBy.DATE => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
                 _ => throw new NotImplementedOrderByException(typeof(CurrencyHistoryEntity.OrderBy), orderBy),
             };
                 
@@ -291,8 +291,8 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                CurrencyEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
-                CurrencyEntity.OrderBy.ShortName => (IsAsc(order)) ? result.OrderBy(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase),
+                CurrencyEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                CurrencyEntity.OrderBy.SHORT_NAME => (IsAsc(order)) ? result.OrderBy(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(CurrencyEntity.OrderBy), orderBy),
             };
                 
@@ -320,7 +320,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                DashboardEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                DashboardEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(DashboardEntity.OrderBy), orderBy),
             };
                 
@@ -354,8 +354,8 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                DownloaderTaskEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
-                DownloaderTaskEntity.OrderBy.NextRun => (IsAsc(order)) ? result.OrderBy(e => e.LastRun+e.Interval) : result.OrderByDescending(e => e.LastRun+e.Interval),
+                DownloaderTaskEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                DownloaderTaskEntity.OrderBy.NEXT_RUN => (IsAsc(order)) ? result.OrderBy(e => e.LastRun+e.Interval) : result.OrderByDescending(e => e.LastRun+e.Interval),
                 _ => throw new NotImplementedOrderByException(typeof(DownloaderTaskEntity.OrderBy), orderBy)
             };
 
@@ -382,7 +382,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                GraphEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                GraphEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(GraphEntity.OrderBy), orderBy),
             };
 
@@ -414,7 +414,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                GraphSeriesEntity.OrderBy.Number => (IsAsc(order)) ? result.OrderBy(e => e.Number) : result.OrderByDescending(e => e.Number),
+                GraphSeriesEntity.OrderBy.NUMBER => (IsAsc(order)) ? result.OrderBy(e => e.Number) : result.OrderByDescending(e => e.Number),
                 _ => throw new NotImplementedOrderByException(typeof(GraphSeriesEntity.OrderBy), orderBy),
             };
 
@@ -441,7 +441,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                HolidayGroupEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                HolidayGroupEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(HolidayGroupEntity.OrderBy), orderBy),
             };
 
@@ -458,7 +458,7 @@ namespace DBPlugin.SQLite
             {
                 // The initial load requests date order, but the cached set is unordered and is
                 // sorted again below.
-                var temp = _childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.Date, EntityOrder.Asc, -1);
+                var temp = _childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.DATE, EntityOrder.ASC, -1);
                 AddToCache(temp);
             }
             IEnumerable<HolidayEntity> result = entities.Values.Cast<HolidayEntity>();
@@ -471,8 +471,8 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                HolidayEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
-                HolidayEntity.OrderBy.Date => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
+                HolidayEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                HolidayEntity.OrderBy.DATE => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
                 _ => throw new NotImplementedOrderByException(typeof(HolidayEntity.OrderBy), orderBy),
             };
 
@@ -487,7 +487,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(InstrumentHistoryEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.Desc, -1);
+                var temp = _childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.DESC, -1);
                 AddToCache(temp);
             }
             IEnumerable<InstrumentHistoryEntity> result = entities.Values.Cast<InstrumentHistoryEntity>();
@@ -508,7 +508,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                InstrumentHistoryEntity.OrderBy.Id => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
+                InstrumentHistoryEntity.OrderBy.DATE => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
                 _ => throw new NotImplementedOrderByException(typeof(InstrumentHistoryEntity.OrderBy), orderBy),
             };
 
@@ -540,8 +540,8 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                InstrumentEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
-                InstrumentEntity.OrderBy.ShortName => (IsAsc(order)) ? result.OrderBy(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase),
+                InstrumentEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                InstrumentEntity.OrderBy.SHORT_NAME => (IsAsc(order)) ? result.OrderBy(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.ShortName, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(InstrumentEntity.OrderBy), orderBy),
             };
 
@@ -569,7 +569,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                MarketEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                MarketEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(MarketEntity.OrderBy), orderBy),
             };
 
@@ -598,7 +598,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                PortfolioEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
+                PortfolioEntity.OrderBy.NAME => (IsAsc(order)) ? result.OrderBy(e => e.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Name, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(PortfolioEntity.OrderBy), orderBy),
             };
 
@@ -631,7 +631,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                PositionEntity.OrderBy.Name => (IsAsc(order)) ? result.OrderBy(e => e.Instrument.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Instrument.Name, StringComparer.CurrentCultureIgnoreCase),
+                PositionEntity.OrderBy.INSTRUMENT_NAME => (IsAsc(order)) ? result.OrderBy(e => e.Instrument.Name, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Instrument.Name, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(PositionEntity.OrderBy), orderBy),
             };
 
@@ -656,7 +656,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(TransactionEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetTransactionList(null, 0, EntityOrder.Desc, -1);
+                var temp = _childDataManager.GetTransactionList(null, 0, EntityOrder.DESC, -1);
                 AddToCache(temp);
             }
             IEnumerable<TransactionEntity> result = entities.Values.Cast<TransactionEntity>();
@@ -673,7 +673,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                TransactionEntity.OrderBy.Date => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
+                TransactionEntity.OrderBy.DATE => (IsAsc(order)) ? result.OrderBy(e => e.Date) : result.OrderByDescending(e => e.Date),
                 _ => throw new NotImplementedOrderByException(typeof(TransactionEntity.OrderBy), orderBy),
             };
 
@@ -702,7 +702,7 @@ namespace DBPlugin.SQLite
 
             result = orderBy switch
             {
-                WidgetEntity.OrderBy.Title => (IsAsc(order)) ? result.OrderBy(e => e.Title, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Title, StringComparer.CurrentCultureIgnoreCase),
+                WidgetEntity.OrderBy.TITLE => (IsAsc(order)) ? result.OrderBy(e => e.Title, StringComparer.CurrentCultureIgnoreCase) : result.OrderByDescending(e => e.Title, StringComparer.CurrentCultureIgnoreCase),
                 _ => throw new NotImplementedOrderByException(typeof(WidgetEntity.OrderBy), orderBy),
             };
 
@@ -854,7 +854,7 @@ namespace DBPlugin.SQLite
                 cache[result] = entity;
                 // The log entry holds the same entity instance that was cached, and is only
                 // written while a transaction is running.
-                transactionLog?.Log(new CacheTransactionLogItem(this, entity, insert? TransactionLogOperation.Add : TransactionLogOperation.Modify));
+                transactionLog?.Log(new CacheTransactionLogItem(this, entity, result, insert? TransactionLogOperation.Add : TransactionLogOperation.Modify));
 
                 return result;
             }
@@ -871,7 +871,7 @@ namespace DBPlugin.SQLite
                 var cache = GetEntitiesFromCache(typeof(T));
                 deleteAction(entity);
                 cache.Remove(entity.Id);
-                transactionLog?.Log(new CacheTransactionLogItem(this, entity, TransactionLogOperation.Delete));
+                transactionLog?.Log(new CacheTransactionLogItem(this, entity, entity.Id, TransactionLogOperation.Delete));
             }
         }
 
@@ -880,7 +880,7 @@ namespace DBPlugin.SQLite
         /// </summary>
         private static bool IsAsc(EntityOrder order)
         {
-            return order == EntityOrder.Asc;
+            return order == EntityOrder.ASC;
         }
 
         /// <summary>
@@ -893,11 +893,16 @@ namespace DBPlugin.SQLite
 
             public Entity Entity { get; }
             public TransactionLogOperation Operation { get; }
+            /// <summary>
+            /// The cache key at logging time; a rollback of the child store may have reset Entity.Id.
+            /// </summary>
+            private readonly EntityId _id;
 
-            public CacheTransactionLogItem(CacheDataManager cacheDataManager, Entity entity, TransactionLogOperation operation)
+            public CacheTransactionLogItem(CacheDataManager cacheDataManager, Entity entity, EntityId id, TransactionLogOperation operation)
             {
                 _cacheDataManager = cacheDataManager;
                 Entity = entity;
+                _id = id;
                 Operation = operation;
             }
 
@@ -911,7 +916,7 @@ namespace DBPlugin.SQLite
                 switch(Operation)
                 {
                     case TransactionLogOperation.Add:
-                        _cacheDataManager.RemoveFromCache(Entity);
+                        _cacheDataManager.RemoveFromCache(Entity, _id);
                         break;
                     case TransactionLogOperation.Modify:
                         break;

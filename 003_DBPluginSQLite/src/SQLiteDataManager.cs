@@ -66,7 +66,8 @@ namespace DBPlugin.SQLite
             SqliteConnectionStringBuilder connectionStringBuilder = new()
             {
                 DataSource = _config.DBPath,
-                Mode = SqliteOpenMode.ReadWriteCreate
+                Mode = SqliteOpenMode.ReadWriteCreate,
+                ForeignKeys = true
             };
             string connectionString = connectionStringBuilder.ToString();
 
@@ -298,7 +299,7 @@ namespace DBPlugin.SQLite
                 // throws before the query runs.
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    PortfolioEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    PortfolioEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(PortfolioEntity.OrderBy), orderBy)
                 };
                 // The lookups below pass -1, which the interface documents as no row limit.
@@ -407,7 +408,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    PositionEntity.OrderBy.Instrument => $"i.name {SQLiteUtils.GetSQLiteString(order)}",
+                    PositionEntity.OrderBy.INSTRUMENT_NAME => $"i.name {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(PositionEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -510,8 +511,8 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    CurrencyEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
-                    CurrencyEntity.OrderBy.ShortName => $"e.shortname {SQLiteUtils.GetSQLiteString(order)}",
+                    CurrencyEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    CurrencyEntity.OrderBy.SHORT_NAME => $"e.shortname {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(CurrencyEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -587,7 +588,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    CurrencyHistoryEntity.OrderBy.Date => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
+                    CurrencyHistoryEntity.OrderBy.DATE => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(CurrencyHistoryEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -734,8 +735,8 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    InstrumentEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
-                    InstrumentEntity.OrderBy.ShortName => $"e.shortname {SQLiteUtils.GetSQLiteString(order)}",
+                    InstrumentEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    InstrumentEntity.OrderBy.SHORT_NAME => $"e.shortname {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(InstrumentEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -803,7 +804,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    InstrumentHistoryEntity.OrderBy.Date => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
+                    InstrumentHistoryEntity.OrderBy.DATE => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(InstrumentHistoryEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -997,7 +998,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    TransactionEntity.OrderBy.Date => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
+                    TransactionEntity.OrderBy.DATE => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(TransactionEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1095,7 +1096,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    MarketEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    MarketEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(MarketEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1197,7 +1198,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    HolidayGroupEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    HolidayGroupEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(HolidayGroupEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1242,8 +1243,8 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    HolidayEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
-                    HolidayEntity.OrderBy.Date => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
+                    HolidayEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    HolidayEntity.OrderBy.DATE => $"e.date {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(HolidayEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1375,8 +1376,8 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    DownloaderTaskEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
-                    DownloaderTaskEntity.OrderBy.LastRun => $"e.nextrun {SQLiteUtils.GetSQLiteString(order)}",
+                    DownloaderTaskEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    DownloaderTaskEntity.OrderBy.NEXT_RUN => $"e.nextrun {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(DownloaderTaskEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1472,7 +1473,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    DashboardEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    DashboardEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(DashboardEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1515,7 +1516,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    WidgetEntity.OrderBy.Title => $"e.title {SQLiteUtils.GetSQLiteString(order)}",
+                    WidgetEntity.OrderBy.TITLE => $"e.title {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(WidgetEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1632,7 +1633,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    GraphEntity.OrderBy.Name => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
+                    GraphEntity.OrderBy.NAME => $"e.name {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(GraphEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
@@ -1688,7 +1689,7 @@ namespace DBPlugin.SQLite
                 }
                 command.CommandText += " ORDER BY " + orderBy switch
                 {
-                    GraphSeriesEntity.OrderBy.Number => $"e.number {SQLiteUtils.GetSQLiteString(order)}",
+                    GraphSeriesEntity.OrderBy.NUMBER => $"e.number {SQLiteUtils.GetSQLiteString(order)}",
                     _ => throw new NotImplementedOrderByException(typeof(GraphSeriesEntity.OrderBy), orderBy)
                 };
                 SQLiteUtils.AddCountLimit(command, maxResults);
