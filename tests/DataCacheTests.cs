@@ -19,5 +19,16 @@ namespace Tests
             Assert.Equal((12m, 13m), (open, close));
             Assert.False(cache.TryGetValue(day.AddDays(1), DownloadType.CLOSE, out _));
         }
+
+        [Fact]
+        public void TimeLookupGivesTheCloseOfTheBar()
+        {
+            var cache = new DataCache("AAPL");
+            var time = new DateTime(2024, 1, 5, 10, 55, 0);
+            cache.AddToCache(time, 10m, 11m);
+
+            Assert.True(cache.TryGetValue(time, DownloadType.TIME, out decimal value));
+            Assert.Equal(11m, value);
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace Downloader.StockDataOrg
                 labelWarningApiKey.Visible = true;
 
             // Currency tasks hide the search button and take a currency code instead of a ticker.
-            if (entityType == EntityType.Currency)
+            if (entityType == EntityType.CURRENCY)
             {
                 labelInfoCurrencyIntraday.Visible = true;
                 buttonSearch.Visible = false;

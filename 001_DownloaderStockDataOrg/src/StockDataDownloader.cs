@@ -65,7 +65,7 @@ internal class StockDataDownloader : IDataDownloader
 
     static StockDataDownloader()
     {
-        s_urlBase = @"https://api.stockdata.org/v1/";
+        s_urlBase = Environment.GetEnvironmentVariable("STOCKDATA_API_URL") ?? @"https://api.stockdata.org/v1/";
         s_urlIntraDay = s_urlBase + @"data/intraday";
         s_urlEndOfDay = s_urlBase + @"data/eod";
         s_urlExchange = s_urlBase + @"entity/exchange/list";
@@ -105,12 +105,12 @@ internal class StockDataDownloader : IDataDownloader
     {
         var downloadTaskConfig = CommonUtils.ParseConfig<StockDataTaskConfig>(_plugin, taskConfig);
 
-        // Adjusted goes through the end-of-day path; the cache lookup tells the two apart by
-        // download type.
+        // Open, close and adjusted close go through the end-of-day path; the cache lookup tells
+        // them apart by download type.
         return downloadType switch
         {
-            DownloadType.IntraDay => DownloadValueIntraDay(dateTime, downloadTaskConfig),
-            DownloadType.EndOfDay or DownloadType.Adjusted => DownloadValueEndOfDay(dateTime, downloadType, downloadTaskConfig),
+            DownloadType.TIME => DownloadValueIntraDay(dateTime, downloadTaskConfig),
+            DownloadType.OPEN or DownloadType.CLOSE or DownloadType.CLOSE_SCALED_BY_CASH => DownloadValueEndOfDay(dateTime, downloadType, downloadTaskConfig),
             _ => throw new InvalidOperationException("Unsupported download type"),
         };
     }
@@ -129,7 +129,7 @@ internal class StockDataDownloader : IDataDownloader
     private decimal DownloadValueIntraDay(DateTime dateTime, StockDataTaskConfig taskConfig)
     {
         // Currencies are only resolved through end-of-day pairs with the reference currency.
-        if (_entityType == EntityType.Currency)
+        if (_entityType == EntityType.CURRENCY)
         {
             throw new ValueSourceNotAvailableException("Intraday data are not available for currencies.");
         }
@@ -148,7 +148,7 @@ internal class StockDataDownloader : IDataDownloader
         var dataCache = GetDataCache(taskConfig.Symbol);
 
         // Try to get value from cache
-        if (TryGetValueFromDataCache(dataCache, dateTime, DownloadType.IntraDay, out decimal value))
+        if (TryGetValueFromDataCache(dataCache, dateTime, DownloadType.TIME, out decimal value))
         {
             return value;
         }
@@ -169,7 +169,7 @@ internal class StockDataDownloader : IDataDownloader
         }
 
         // Value may not be available if the user requested it too soon before the refresh
-        TryGetValueFromDataCache(dataCache, dateTime, DownloadType.IntraDay, out value);
+        TryGetValueFromDataCache(dataCache, dateTime, DownloadType.TIME, out value);
         return value;
     }
 
@@ -177,7 +177,7 @@ internal class StockDataDownloader : IDataDownloader
     /// Downloads end-of-day value at the specified date and stores it in the download cache.
     /// </summary>
     /// <param name="dateTime">Specified date and time.</param>
-    /// <param name="downloadType">Download type - end of day or adjusted.</param>
+    /// <param name="downloadType">Download type - open, close or adjusted close.</param>
     /// <param name="taskConfig">Download task settings.</param>
     /// <returns>Value for the instrument at the specified date.</returns>
     /// <exception cref="ValueSourceNotAvailableException">
@@ -186,7 +186,7 @@ internal class StockDataDownloader : IDataDownloader
     private decimal DownloadValueEndOfDay(DateTime dateTime, DownloadType downloadType, StockDataTaskConfig taskConfig)
     {
         string symbol = taskConfig.Symbol;
-        if (_entityType == EntityType.Currency)
+        if (_entityType == EntityType.CURRENCY)
         {
             CheckReferenceCurrency(_globalConfig);
             // Currency pairs are read in local time, with no exchange lookup.
@@ -297,7 +297,7 @@ internal class StockDataDownloader : IDataDownloader
     /// </exception>
     private static bool TryGetValueFromDataCache(DataCache cache, DateTime dateTime, DownloadType downloadType, out decimal cacheValue)
     {
-        ArgumentNullException.ThrowIfNull(cache, nameof(cache));
+        if (cache is null) throw new ArgumentNullException(nameof(cache));
 
         cacheValue = default;
         if (cache.Count == 0)
@@ -306,8 +306,7 @@ internal class StockDataDownloader : IDataDownloader
             return false;
         }
 
-        // cacheValue is passed by ref and so must be assigned beforehand.
-        if (cache.TryGetValue(dateTime, downloadType, ref cacheValue))
+        if (cache.TryGetValue(dateTime, downloadType, out cacheValue))
         {
             // Value found in cache
             return true;

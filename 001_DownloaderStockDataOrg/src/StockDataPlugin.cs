@@ -21,8 +21,8 @@ public class StockDataPlugin : IDownloaderPlugin, IPlugin, IInstrumentImporterPr
     /// </summary>
     public ReadOnlyCollection<EntityType> SupportedEntityTypes { get; } = new List<EntityType>()
     {
-        EntityType.Security,
-        EntityType.Currency
+        EntityType.INSTRUMENT,
+        EntityType.CURRENCY
     }.AsReadOnly();
 
     #region IDownloaderPlugin Members

@@ -17,7 +17,8 @@ abstract class AlphaVantageDownloader(IPlugin plugin, IConfig globalConfig) : ID
 	/// every request.
 	/// </summary>
 	protected static readonly HttpClient s_httpClient = new();
-	protected static readonly string s_urlBase = "https://www.alphavantage.co/query";
+	protected static readonly string s_urlRoot = Environment.GetEnvironmentVariable("ALPHAVANTAGE_API_URL") ?? "https://www.alphavantage.co";
+	protected static readonly string s_urlBase = s_urlRoot + "/query";
 
 	protected readonly IPlugin _plugin = plugin;
 	protected readonly AlphaVantageConfig _globalConfig = CommonUtils.ParseConfig<AlphaVantageConfig>(plugin, globalConfig);
@@ -59,7 +60,7 @@ abstract class AlphaVantageDownloader(IPlugin plugin, IConfig globalConfig) : ID
 	/// </summary>
 	protected static bool TryGetValueFromDataCache(DataCache cache, DateTime dateTime, DownloadType downloadType, out decimal cacheValue)
 	{
-		ArgumentNullException.ThrowIfNull(cache, nameof(cache));
+		if (cache is null) throw new ArgumentNullException(nameof(cache));
 
 		cacheValue = 0m;
 		if (cache.Count == 0)
@@ -78,9 +79,9 @@ abstract class AlphaVantageDownloader(IPlugin plugin, IConfig globalConfig) : ID
 	[MemberNotNull(nameof(_lastTimeZone))]
 	protected void ParseData(JObject jsonData, DataCache cache, JsonKeyNames jsonKeyNames, DownloadType downloadType)
 	{
-		ArgumentNullException.ThrowIfNull(jsonData, nameof(jsonData));
-		ArgumentNullException.ThrowIfNull(cache, nameof(cache));
-		ArgumentNullException.ThrowIfNull(jsonKeyNames, nameof(jsonKeyNames));
+		if (jsonData is null) throw new ArgumentNullException(nameof(jsonData));
+		if (cache is null) throw new ArgumentNullException(nameof(cache));
+		if (jsonKeyNames is null) throw new ArgumentNullException(nameof(jsonKeyNames));
 
 		//Validate if json contains all necessary containers
 		if (!jsonData.ContainsKey(jsonKeyNames.Root) || !jsonData.ContainsKey(jsonKeyNames.Metadata))
@@ -98,7 +99,7 @@ abstract class AlphaVantageDownloader(IPlugin plugin, IConfig globalConfig) : ID
 			var key = node.Key;
 
 			//For non-intraday, we need to convert time to date only to force data cache to return value just by date
-			if (downloadType != DownloadType.TimeIntraday)
+			if (downloadType != DownloadType.TIME)
 				key = key.Date;
 
 			cache.AddToCache(key, openValue, closeValue);

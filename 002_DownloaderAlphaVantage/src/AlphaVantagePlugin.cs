@@ -26,7 +26,7 @@ public class AlphaVantagePlugin : IDownloaderPlugin, IInstrumentImporterProvider
 	/// Instruments and currencies are the only entity types; the factory methods throw for any
 	/// other.
 	/// </summary>
-	public ReadOnlyCollection<EntityType> SupportedEntityTypes { get; } = new List<EntityType>() { EntityType.Instrument, EntityType.Currency }.AsReadOnly();
+	public ReadOnlyCollection<EntityType> SupportedEntityTypes { get; } = new List<EntityType>() { EntityType.INSTRUMENT, EntityType.CURRENCY }.AsReadOnly();
 
 	/// <summary>
 	/// Picks the panel by entity type; the instrument and currency panels read the same task config
@@ -36,8 +36,8 @@ public class AlphaVantagePlugin : IDownloaderPlugin, IInstrumentImporterProvider
 	{
 		return entityType switch
 		{
-			EntityType.Instrument => new InstrumentDownloadTaskSettings(this, config, globalConfig),
-			EntityType.Currency => new CurrencyDownloadTaskSettings(this, config, globalConfig),
+			EntityType.INSTRUMENT => new InstrumentDownloadTaskSettings(this, config, globalConfig),
+			EntityType.CURRENCY => new CurrencyDownloadTaskSettings(this, config, globalConfig),
 			_ => throw new ArgumentException("Specied type of the entity is not supported by this plugin", nameof(entityType)),
 		};
 	}
@@ -55,8 +55,8 @@ public class AlphaVantagePlugin : IDownloaderPlugin, IInstrumentImporterProvider
 	{
 		return entityType switch
 		{
-			EntityType.Instrument => new InstrumentDataDownloader(this, globalConfig),
-			EntityType.Currency => new CurrencyDataDownloader(this, globalConfig),
+			EntityType.INSTRUMENT => new InstrumentDataDownloader(this, globalConfig),
+			EntityType.CURRENCY => new CurrencyDataDownloader(this, globalConfig),
 			_ => throw new ArgumentException("Specied type of the entity is not supported by this plugin", nameof(entityType)),
 		};
 	}

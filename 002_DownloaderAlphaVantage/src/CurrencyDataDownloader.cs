@@ -9,7 +9,7 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 {
 	private static readonly string s_urlCurrencyIntraday = $"{s_urlBase}?function=FX_INTRADAY";
 	private static readonly string s_urlCurrencyDay = $"{s_urlBase}?function=FX_DAILY";
-	private static readonly string s_urlCurrencyList = "https://www.alphavantage.co/physical_currency_list/";
+	private static readonly string s_urlCurrencyList = s_urlRoot + "/physical_currency_list/";
 
 	private static readonly JsonKeyNames s_timeKeyNames = new()
 	{
@@ -30,15 +30,15 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 	};
 
 	/// <summary>
-	/// Day and EndOfDay share one request and differ only in the type passed to the cache lookup.
+	/// OPEN and CLOSE share one request and differ only in the type passed to the cache lookup.
 	/// </summary>
 	public override decimal DownloadValue(DateTime dateTime, DownloadType downloadType, IConfig taskConfig)
 	{
 		var config = CommonUtils.ParseConfig<AlphaVantageTaskConfig>(_plugin, taskConfig);
 		return downloadType switch
 		{
-			DownloadType.TimeIntraday => DownloadCurrencyTimeValue(dateTime, config),
-			DownloadType.Day or DownloadType.EndOfDay => DownloadCurrencyDayValue(dateTime, downloadType, config),
+			DownloadType.TIME => DownloadCurrencyTimeValue(dateTime, config),
+			DownloadType.OPEN or DownloadType.CLOSE => DownloadCurrencyDayValue(dateTime, downloadType, config),
 			_ => throw new InvalidOperationException("Unsupported download type"),
 		};
 	}
@@ -55,7 +55,7 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 			var cache = GetDataCache(taskConfig.Symbol);
 			// A filled cache that lacks the time throws here instead of returning false, so no
 			// refetch follows.
-			if (TryGetValueFromDataCache(cache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone), DownloadType.TimeIntraday, out var cacheValue))
+			if (TryGetValueFromDataCache(cache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone), DownloadType.TIME, out var cacheValue))
 				return cacheValue;
 		}
 
@@ -72,13 +72,13 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 
 		CheckApiLimitError(intraday);
 
-		ParseData(intraday, dataCache, s_timeKeyNames, DownloadType.TimeIntraday);
+		ParseData(intraday, dataCache, s_timeKeyNames, DownloadType.TIME);
 		if (dataCache.Count == 0)
 			throw new ValueSourceNotAvailableException("Could not retrieve any values from the API.");
 
 		// If the value is missing this throws; the returned bool is ignored because a filled cache
 		// either returns a value or throws.
-		TryGetValueFromDataCache(dataCache, dateTime, DownloadType.TimeIntraday, out var value);
+		TryGetValueFromDataCache(dataCache, dateTime, DownloadType.TIME, out var value);
 		return value;
 	}
 

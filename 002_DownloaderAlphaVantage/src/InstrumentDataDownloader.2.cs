@@ -50,9 +50,9 @@ namespace Downloader.AlphaVantage
 
             return downloadType switch
             {
-                DownloadType.Opening or DownloadType.Closing =>
+                DownloadType.OPEN or DownloadType.CLOSE =>
                         DownloadInstrumentDayValue(dateTime, downloadType, typedConfig),
-                DownloadType.Time => DownloadInstrumentTimeValue(dateTime, typedConfig),
+                DownloadType.TIME => DownloadInstrumentTimeValue(dateTime, typedConfig),
                 _ => throw new InvalidOperationException("Unsupported download type"),
             };
         }
@@ -65,7 +65,7 @@ namespace Downloader.AlphaVantage
             {
                 var localConvertedTime = CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone);
                 var cache = GetDataCache(taskConfig.Symbol);
-                if (TryGetValueFromDataCache(cache, localConvertedTime, DownloadType.Time, out var cachedVal))
+                if (TryGetValueFromDataCache(cache, localConvertedTime, DownloadType.TIME, out var cachedVal))
                 {
                     return cachedVal;
                 }
@@ -84,7 +84,7 @@ namespace Downloader.AlphaVantage
                 $"&symbol={Uri.EscapeDataString(taskConfig.Symbol)}&interval=5min&outputsize={outputsize}" +
                 $"&apikey={Uri.EscapeDataString(_globalConfig.ApiKey)}");
             CheckApiLimitError(parsedJson);
-            ParseData(parsedJson, dataCache, s_timeKeyNames, DownloadType.Time);
+            ParseData(parsedJson, dataCache, s_timeKeyNames, DownloadType.TIME);
             // Parsing that yields no entries at all is treated as the source being unavailable
             // rather than as a missing value.
             if (dataCache.Count == 0)
@@ -92,7 +92,7 @@ namespace Downloader.AlphaVantage
 
             // Converted with the time zone in effect after parsing, since a download done without
             // a cached zone has no earlier conversion.
-            TryGetValueFromDataCache(dataCache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone), DownloadType.Time, out var returnedValue);
+            TryGetValueFromDataCache(dataCache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone), DownloadType.TIME, out var returnedValue);
             return returnedValue;
         }
 

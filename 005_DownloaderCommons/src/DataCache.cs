@@ -71,9 +71,10 @@ public class DataCache
         if (_cache.TryGetValue(dateTime, out DataLine dataLine))
         {
             // The cache keeps no cash-scaling factor, so CLOSE_SCALED_BY_CASH returns the raw
-            // close value.
+            // close value. TIME takes the close of the bar at that time.
             value = downloadType switch
             {
+                DownloadType.TIME => dataLine.Close,
                 DownloadType.OPEN => dataLine.Open,
                 DownloadType.CLOSE => dataLine.Close,
                 DownloadType.CLOSE_SCALED_BY_CASH => dataLine.Close,
