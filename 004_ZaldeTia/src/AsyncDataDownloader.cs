@@ -264,7 +264,7 @@ namespace ZaldeTia
             {
                 InstrumentId = instrument.Id,
                 DateGreaterThanOrEqualTo = beginDate,
-                HistorySourceType = HistorySource.DOWNLOADER
+                HistorySourceType = HistorySource.DOWNLOAD
             });
         }
 
@@ -408,7 +408,7 @@ namespace ZaldeTia
             {
                 CurrencyId = currency.Id,
                 DateGreaterThanOrEqualTo = beginDate,
-                HistorySourceType = HistorySource.DOWNLOADER
+                HistorySourceType = HistorySource.DOWNLOAD
             });
         }
 
@@ -483,7 +483,7 @@ namespace ZaldeTia
             {
                 // Five-minute values more than five days old are not requested; their slots are
                 // passed over.
-                if (data.Task.Resolution == DownloadResolution.M5 && (DateTime.Now - date).TotalDays > 5)
+                if (data.Task.Resolution == DownloadResolution.EXACT_TIME && (DateTime.Now - date).TotalDays > 5)
                 {
                     // intraday values older than 5 days are skipped
                     date = GetNextTime(date, data.Market.OpenTime, data.Market.CloseTime, data.Task.Resolution);
@@ -526,7 +526,7 @@ namespace ZaldeTia
                 throw;
             }
             return data.CreateHistoryRecord().SetDate(neededTime).SetValue(price)
-                .SetSourceType(HistorySource.DOWNLOADER).SetSourceId(data.Task.Id);
+                .SetSourceType(HistorySource.DOWNLOAD).SetSourceId(data.Task.Id);
         }
 
         private void NotifyAboutEntityHistoryChange<MasterEntity, History>(
@@ -601,7 +601,7 @@ namespace ZaldeTia
         /// </summary>
         private static DateTime GetNextTime(DateTime dateTime, DateTime openTime, DateTime closeTime, DownloadResolution downloadResolution)
         {
-            if (downloadResolution == DownloadResolution.D1)
+            if (downloadResolution == DownloadResolution.DAILY)
             {
                 if (dateTime.TimeOfDay == openTime.TimeOfDay)
                     return dateTime.Date + closeTime.TimeOfDay;
@@ -634,13 +634,13 @@ namespace ZaldeTia
         {
             // Daily tasks begin with the open price and then alternate; intraday tasks always ask
             // for the actual price.
-            return task.Resolution == DownloadResolution.D1 ? DownloadType.OPEN : DownloadType.ACTUAL;
+            return task.Resolution == DownloadResolution.DAILY ? DownloadType.OPEN : DownloadType.TIME;
         }
 
         private static DownloadType GetNextDownloadType(DownloaderTaskEntity task, DownloadType actualDownloadType)
         {
             // Close or open
-            return task.Resolution == DownloadResolution.D1 ?
+            return task.Resolution == DownloadResolution.DAILY ?
                 (actualDownloadType == DownloadType.OPEN ? DownloadType.CLOSE : DownloadType.OPEN) :
                 actualDownloadType;
         }
@@ -678,7 +678,7 @@ namespace ZaldeTia
         {
             // Daily tasks get 1000 added, so a daily task of priority 5 (1005) outranks an
             // intraday task of priority 20 (20).
-            return task.Priority + (task.Resolution == DownloadResolution.D1 ? 1000 : 0);
+            return task.Priority + (task.Resolution == DownloadResolution.DAILY ? 1000 : 0);
         }
 
         private DateTime GetBeginDateTime()
@@ -691,9 +691,9 @@ namespace ZaldeTia
             IList<DownloaderTaskEntity> downloaderTaskList = Array.Empty<DownloaderTaskEntity>();
             Utils.ExecuteInLock(LockType.READ, () =>
             {
-                // Only the single enabled task with the oldest last run is fetched.
+                // Only the single enabled task with the earliest next run is fetched.
                 downloaderTaskList = _dataManager.GetDownloaderTaskList(
-                    new DownloaderTaskEntity.Filters { Enabled = true }, DownloaderTaskEntity.OrderBy.LAST_RUN_DATE_TIME, EntityOrder.ASC, 1);
+                    new DownloaderTaskEntity.Filters { Enabled = true }, DownloaderTaskEntity.OrderBy.NEXT_RUN, EntityOrder.ASC, 1);
             });
             return downloaderTaskList.Count > 0 ? downloaderTaskList[0] : null;
         }

@@ -16,9 +16,9 @@ namespace ZaldeTia
         {
             return source switch
             {
-                HistorySource.INTRADAY => "M",
-                HistorySource.WEEKLY => "T",
-                HistorySource.DAILY => "D",
+                HistorySource.MANUAL => "M",
+                HistorySource.TRANSACTION => "T",
+                HistorySource.DOWNLOAD => "D",
                 _ => throw new NotImplementedException("Unknown enum value"),
             };
         }
@@ -27,8 +27,8 @@ namespace ZaldeTia
         {
             return resolution switch
             {
-                DownloadResolution.INTRADAY => "Intraday",
-                DownloadResolution.END_OF_DAY => "End-of-day",
+                DownloadResolution.EXACT_TIME => "Intraday",
+                DownloadResolution.DAILY => "End-of-day",
                 _ => throw new NotImplementedException("Unknown enum value"),
             };
         }
@@ -37,9 +37,9 @@ namespace ZaldeTia
         {
             return type switch
             {
-                GraphType.VALUE => "Value",
-                GraphType.RETURN_ABSOLUTE => "Earnings",
-                GraphType.RETURN_RELATIVE => "Performance",
+                GraphType.PRICE => "Value",
+                GraphType.EARNINGS => "Earnings",
+                GraphType.PERFORMANCE => "Performance",
                 _ => throw new NotImplementedException("Unknown enum value"),
             };
         }
@@ -81,7 +81,7 @@ namespace ZaldeTia
             return type switch
             {
                 GraphSeriesType.LINE => "Line",
-                GraphSeriesType.LINE_WITH_MARKERS => "Line with markers",
+                GraphSeriesType.LINE_MARKERS => "Line with markers",
                 _ => throw new NotImplementedException("Unknown enum value"),
             };
         }

@@ -1,44 +1,35 @@
 using System;
+using System.IO;
 using System.Reflection;
-using System.Runtime.Loader;
 
 namespace ZaldeTia
 {
     /// <summary>
-    /// Resolves a plugin's managed and native dependencies from its own deps file and folder.
+    /// Loads a plugin from its folder and resolves the plugin's dependencies from that folder.
+    /// Mono has no AssemblyLoadContext, so the plugin is loaded with Assembly.LoadFrom and an
+    /// AssemblyResolve handler answers with the DLLs beside it.
     /// </summary>
-    internal class PluginLoadContext : AssemblyLoadContext
+    internal class PluginLoadContext
     {
-        private readonly AssemblyDependencyResolver _resolver;
+        private readonly string _pluginDirectory;
 
         public PluginLoadContext(string pluginPath)
         {
-            _resolver = new AssemblyDependencyResolver(pluginPath);
+            _pluginDirectory = Path.GetDirectoryName(pluginPath)!;
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPluginDirectory;
         }
 
-        protected override Assembly? Load(AssemblyName assemblyName)
+        public Assembly LoadFromAssemblyName(AssemblyName assemblyName)
         {
-            string? path = _resolver.ResolveAssemblyToPath(assemblyName);
-            if (path != null)
-            {
-                return LoadFromAssemblyPath(path);
-            }
-
-            // Returning null falls back to the default context, so shared assemblies resolve to
-            // the host's copies.
-            return null;
+            return Assembly.LoadFrom(Path.Combine(_pluginDirectory, assemblyName.Name + ".dll"));
         }
 
-        protected override IntPtr LoadUnmanagedDll(string unmanagedDllName)
+        private Assembly? ResolveFromPluginDirectory(object? sender, ResolveEventArgs args)
         {
-            string? path = _resolver.ResolveUnmanagedDllToPath(unmanagedDllName);
-            if (path != null)
-            {
-                return LoadUnmanagedDllFromPath(path);
-            }
-
-            // Zero lets the runtime use its default native library search.
-            return IntPtr.Zero;
+            string path = Path.Combine(_pluginDirectory, new AssemblyName(args.Name).Name + ".dll");
+            // Returning null leaves the name to other handlers, so shared assemblies resolve to the
+            // host's copies.
+            return File.Exists(path) ? Assembly.LoadFrom(path) : null;
         }
     }
 }

@@ -93,7 +93,7 @@ namespace ZaldeTia
                     if (plugin == null)
                     {
                         ScreenUtils.ShowErrorMessageBox("Plugin in " + assembly.GetName().Name + " could not be initialized.");
-                        return;
+                        continue;
                     }
 
                     // The first plugin with a given id wins; later duplicates are reported and

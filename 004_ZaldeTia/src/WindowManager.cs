@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using ZaldeTia.Application.Components;
-using ZaldeTia.GUI.Forms;
 
 namespace ZaldeTia;
 

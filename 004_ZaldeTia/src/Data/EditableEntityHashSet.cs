@@ -14,7 +14,7 @@ namespace ZaldeTia.Data;
 /// <typeparam name="TEditable">The type of modifiable entries.</typeparam>
 /// <typeparam name="TBase">The base type of all entries.</typeparam>
 internal class EditableEntityHashSet<TEditable, TBase>
-    : ISet<TEditable>, IReadOnlySet<TEditable>
+    : ISet<TEditable>
     where TEditable : class, TBase
     where TBase : class
 {

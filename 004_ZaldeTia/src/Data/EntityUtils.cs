@@ -56,7 +56,7 @@ namespace ZaldeTia.Data
             Utils.ExecuteInLock(LockType.READ, () =>
             {
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
-                entities = dm.GetCurrencyList(new CurrencyEntity.Filters { Id = id }, CurrencyEntity.OrderBy.Name, EntityOrder.ASCENDING);
+                entities = dm.GetCurrencyList(new CurrencyEntity.Filters { Id = id }, CurrencyEntity.OrderBy.NAME, EntityOrder.ASC);
             });
             // Filtering by id gives at most one row. An empty result returns null rather than
             // throwing.
@@ -85,7 +85,7 @@ namespace ZaldeTia.Data
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
                 // Descending order with a limit of 1 picks the latest rate not after the given
                 // date.
-                currencyHistory = dm.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = currency.Id, DateLowerThanOrEqualTo = date }, CurrencyHistoryEntity.OrderBy.Date, EntityOrder.DESCENDING, 1);
+                currencyHistory = dm.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = currency.Id, DateLowerThanOrEqualTo = date }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
             });
             // When no rate is recorded on or before the date, 1 is returned, so conversions fall
             // back to an unchanged price.
@@ -98,7 +98,7 @@ namespace ZaldeTia.Data
             Utils.ExecuteInLock(LockType.READ, () =>
             {
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
-                entities = dm.GetInstrumentList(new InstrumentEntity.Filters { Id = id }, InstrumentEntity.OrderBy.Name, EntityOrder.ASCENDING);
+                entities = dm.GetInstrumentList(new InstrumentEntity.Filters { Id = id }, InstrumentEntity.OrderBy.NAME, EntityOrder.ASC);
             });
             return entities.Count > 0 ? entities[0] : null;
         }
@@ -109,7 +109,7 @@ namespace ZaldeTia.Data
             Utils.ExecuteInLock(LockType.READ, () =>
             {
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
-                entities = dm.GetPositionList(new PositionEntity.Filters { Id = id }, PositionEntity.OrderBy.Instrument, EntityOrder.ASCENDING);
+                entities = dm.GetPositionList(new PositionEntity.Filters { Id = id }, PositionEntity.OrderBy.INSTRUMENT_NAME, EntityOrder.ASC);
             });
             return entities.Count > 0 ? entities[0] : null;
         }
@@ -120,7 +120,7 @@ namespace ZaldeTia.Data
             Utils.ExecuteInLock(LockType.READ, () =>
             {
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
-                entities = dm.GetPortfolioList(new PortfolioEntity.Filters { Id = id }, PortfolioEntity.OrderBy.Name, EntityOrder.ASCENDING);
+                entities = dm.GetPortfolioList(new PortfolioEntity.Filters { Id = id }, PortfolioEntity.OrderBy.NAME, EntityOrder.ASC);
             });
             return entities.Count > 0 ? entities[0] : null;
         }
@@ -131,7 +131,7 @@ namespace ZaldeTia.Data
             Utils.ExecuteInLock(LockType.READ, () =>
             {
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
-                entities = dm.GetHolidayGroupList(new HolidayGroupEntity.Filters { Id = id }, HolidayGroupEntity.OrderBy.Name, EntityOrder.ASCENDING);
+                entities = dm.GetHolidayGroupList(new HolidayGroupEntity.Filters { Id = id }, HolidayGroupEntity.OrderBy.NAME, EntityOrder.ASC);
             });
             return entities.Count > 0 ? entities[0] : null;
         }
@@ -144,7 +144,7 @@ namespace ZaldeTia.Data
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
                 // Only the newest history entry is used. With no history, the instrument is left
                 // untouched and null is returned.
-                List<InstrumentHistoryEntity> historyA = dm.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrumentId }, InstrumentHistoryEntity.OrderBy.Date, EntityOrder.DESCENDING, 1);
+                List<InstrumentHistoryEntity> historyA = dm.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrumentId }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
                 if (historyA.Count == 0)
                     return;
                 
@@ -261,7 +261,7 @@ namespace ZaldeTia.Data
                 PositionId = position.Id,
                 DateGreaterThanOrEqualTo = fromDate,
                 DateLowerThanOrEqualTo = toDate
-            }, TransactionEntity.OrderBy.Date, EntityOrder.DESCENDING);
+            }, TransactionEntity.OrderBy.DATE, EntityOrder.DESC);
             foreach (TransactionEntity transaction in transactions)
             {
                 // Walking transactions newest first from the current position price backs out each
@@ -316,7 +316,7 @@ namespace ZaldeTia.Data
             await ExecuteInLoadingWriteLockedTransaction((dataManager) =>
             {
                 // Delete transactions
-                IEnumerable<TransactionEntity> transactions = dataManager.GetTransactionList(new TransactionEntity.Filters { PositionId = position.Id }, TransactionEntity.OrderBy.Date, EntityOrder.DESCENDING);
+                IEnumerable<TransactionEntity> transactions = dataManager.GetTransactionList(new TransactionEntity.Filters { PositionId = position.Id }, TransactionEntity.OrderBy.DATE, EntityOrder.DESC);
                 // Transactions go first, so each one can take its instrument history entries with
                 // it before the position disappears.
                 foreach (TransactionEntity transaction in transactions)
@@ -342,7 +342,7 @@ namespace ZaldeTia.Data
                 {
                     HistorySourceType = HistorySource.TRANSACTION,
                     HistorySourceId = transaction.Id
-                }, InstrumentHistoryEntity.OrderBy.Date, EntityOrder.DESCENDING);
+                }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC);
                 foreach (InstrumentHistoryEntity instrumentHistory in instrumentHistories)
                 {
                     instrumentHistory.Delete(dataManager);
@@ -360,14 +360,14 @@ namespace ZaldeTia.Data
             await ExecuteInLoadingWriteLockedTransaction((dataManager) =>
             {
                 // Check if the instrument is not being used in any position
-                IEnumerable<PositionEntity> positions = dataManager.GetPositionList(new PositionEntity.Filters { InstrumentId = instrument.Id }, limit: 1);
+                IEnumerable<PositionEntity> positions = dataManager.GetPositionList(new PositionEntity.Filters { InstrumentId = instrument.Id }, maxResults: 1);
                 if (positions.Any())
                 {
                     throw new ForeignKeyViolationException($"The instrument is being used in the portfolio '{positions.First().Portfolio.Name}'.");
                 }
 
                 // Delete instrument's history entries
-                IEnumerable<InstrumentHistoryEntity> instrumentHistories = dataManager.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrument.Id }, InstrumentHistoryEntity.OrderBy.Date, EntityOrder.DESCENDING);
+                IEnumerable<InstrumentHistoryEntity> instrumentHistories = dataManager.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrument.Id }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC);
                 foreach (InstrumentHistoryEntity instrumentHistory in instrumentHistories)
                 {
                     instrumentHistory.Delete(dataManager);
@@ -401,21 +401,21 @@ namespace ZaldeTia.Data
                 }
 
                 // Check if the currency is not being used in any portfolio
-                IEnumerable<PortfolioEntity> portfolios = dataManager.GetPortfolioList(new PortfolioEntity.Filters { CurrencyId = currency.Id }, limit: 1);
+                IEnumerable<PortfolioEntity> portfolios = dataManager.GetPortfolioList(new PortfolioEntity.Filters { CurrencyId = currency.Id }, maxResults: 1);
                 if (portfolios.Any())
                 {
                     throw new ForeignKeyViolationException($"The currency is being used by the portfolio '{portfolios.First().Name}'.");
                 }
 
                 // Check if the currency is not being used in any instrument
-                IEnumerable<InstrumentEntity> instruments = dataManager.GetInstrumentList(new InstrumentEntity.Filters { CurrencyId = currency.Id }, limit: 1);
+                IEnumerable<InstrumentEntity> instruments = dataManager.GetInstrumentList(new InstrumentEntity.Filters { CurrencyId = currency.Id }, maxResults: 1);
                 if (instruments.Any())
                 {
                     throw new ForeignKeyViolationException($"The currency is being used by the instrument '{instruments.First().ShortName}'.");
                 }
 
                 // Delete currency's history entries
-                IEnumerable<CurrencyHistoryEntity> currencyHistories = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters { CurrencyId = currency.Id }, CurrencyHistoryEntity.OrderBy.Date, EntityOrder.DESCENDING);
+                IEnumerable<CurrencyHistoryEntity> currencyHistories = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters { CurrencyId = currency.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC);
                 foreach (CurrencyHistoryEntity currencyHistory in currencyHistories)
                 {
                     currencyHistory.Delete(dataManager);
@@ -439,7 +439,7 @@ namespace ZaldeTia.Data
             await ExecuteInLoadingWriteLockedTransaction((dataManager) =>
             {
                 // Check if the market is not being used in any instrument
-                IEnumerable<InstrumentEntity> instruments = dataManager.GetInstrumentList(new InstrumentEntity.Filters { MarketId = market.Id }, limit: 1);
+                IEnumerable<InstrumentEntity> instruments = dataManager.GetInstrumentList(new InstrumentEntity.Filters { MarketId = market.Id }, maxResults: 1);
                 if (instruments.Any())
                 {
                     throw new ForeignKeyViolationException($"The market is being used by the instrument '{instruments.First().ShortName}'.");
@@ -456,14 +456,14 @@ namespace ZaldeTia.Data
             await ExecuteInLoadingWriteLockedTransaction((dataManager) =>
             {
                 // Check if the holidayGroup is not being used in any market
-                IEnumerable<MarketEntity> markets = dataManager.GetMarketList(new MarketEntity.Filters { HolidayGroupId = holidayGroup.Id }, limit: 1);
+                IEnumerable<MarketEntity> markets = dataManager.GetMarketList(new MarketEntity.Filters { HolidayGroupId = holidayGroup.Id }, maxResults: 1);
                 if (markets.Any())
                 {
                     throw new ForeignKeyViolationException($"The holiday group is being used by the market '{markets.First().Name}'.");
                 }
 
                 // Check if the holidayGroup is not being used in any currency
-                IEnumerable<CurrencyEntity> currencies = dataManager.GetCurrencyList(new CurrencyEntity.Filters { HolidayGroupId = holidayGroup.Id }, limit: 1);
+                IEnumerable<CurrencyEntity> currencies = dataManager.GetCurrencyList(new CurrencyEntity.Filters { HolidayGroupId = holidayGroup.Id }, maxResults: 1);
                 if (currencies.Any())
                 {
                     throw new ForeignKeyViolationException($"The holiday group is being used by the currency '{currencies.First().ShortName}'.");
@@ -479,7 +479,7 @@ namespace ZaldeTia.Data
                 }
 
                 // Delete holidays
-                IEnumerable<HolidayEntity> holidays = dataManager.GetHolidayList(new HolidayEntity.Filters { HolidayGroupId = holidayGroup.Id }, HolidayEntity.OrderBy.Date);
+                IEnumerable<HolidayEntity> holidays = dataManager.GetHolidayList(new HolidayEntity.Filters { HolidayGroupId = holidayGroup.Id }, HolidayEntity.OrderBy.DATE);
                 foreach (HolidayEntity holiday in holidays)
                 {
                     holiday.Delete(dataManager);
@@ -571,7 +571,7 @@ namespace ZaldeTia.Data
         /// Null entities are ignored, so callers can pass the result of an update that made no
         /// change.
         /// </summary>
-        public static void NotifyDataChange<T>(object sender, T entity, DataChangeType changeType)
+        public static void NotifyDataChange<T>(this object sender, T entity, DataChangeType changeType)
             where T : API.Entity.Entity
         {
             if (entity is null)
@@ -593,14 +593,14 @@ namespace ZaldeTia.Data
             NotifyDataChange(sender, eventArgs);
         }
 
-        public static void NotifyDataChange(object sender, DataChangedEventArgs args)
+        public static void NotifyDataChange(this object sender, DataChangedEventArgs args)
         {
             if (args is null)
                 return;
             IZaldeTiaApp.Instance.OnDataChanged(sender, args);
         }
 
-        public static T GetNewEntityAsNull<T>(T entity)
+        public static T GetNewEntityAsNull<T>(this T entity)
             where T : API.Entity.Entity
         {
             // Turns an unsaved entity into null and passes saved entities and null through

@@ -14,7 +14,7 @@ namespace ZaldeTia.UI
     /// </summary>
     static class ContextMenuActionUtils
     {
-        public static void AddActionsToList(IList<IRowContextMenuAction> actions, IEnumerable<IRowContextMenuAction> actionsToAdd)
+        public static void AddActionsToList(this IList<IRowContextMenuAction> actions, IEnumerable<IRowContextMenuAction> actionsToAdd)
         {
             foreach (var action in actionsToAdd)
             {
@@ -102,14 +102,14 @@ namespace ZaldeTia.UI
                 .SetRangeLength(30)
                 .SetConfigJson(graphConfigJson);
 
-            var graphSeriesType = GraphSeriesType.SIMPLE;
+            var graphSeriesType = GraphSeriesType.LINE;
             // Earnings and performance series are percentual; price graphs, and any other type,
             // stay simple.
             switch (graphType)
             {
                 case GraphType.EARNINGS:
                 case GraphType.PERFORMANCE:
-                    graphSeriesType = GraphSeriesType.PERCENTUAL;
+                    graphSeriesType = GraphSeriesType.LINE;
                     break;
             }
 

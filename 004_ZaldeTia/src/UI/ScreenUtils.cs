@@ -92,7 +92,7 @@ namespace ZaldeTia.UI
         /// Additions are appended without a duplicate check. Removals take out only the first
         /// matching occurrence of each entity.
         /// </summary>
-        public static void UpdateEntityListAfterDataChange<T>(List<T> entities, DataChangedEventArgs e) where T : Entity
+        public static void UpdateEntityListAfterDataChange<T>(this List<T> entities, DataChangedEventArgs e) where T : Entity
         {
             IEnumerable<T> additions = e.GetChangedEntities<T>(DataChangeType.ADDITION);
             IEnumerable<T> removals = e.GetChangedEntities<T>(DataChangeType.REMOVAL);

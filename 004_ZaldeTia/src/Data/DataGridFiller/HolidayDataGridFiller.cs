@@ -161,7 +161,7 @@ internal class HolidayDataGridFiller :
                     {
                         HolidayGroupId = _holidayGroup.Id
                     },
-                    HolidayEntity.OrderBy.BY_NAME,
+                    HolidayEntity.OrderBy.NAME,
                     EntityOrder.ASC,
                     -1));
             });

@@ -154,7 +154,7 @@ internal class HolidayGroupDataGridFiller : IEditableDataGridFiller<HolidayGroup
         // one group at a time.
         Utils.ExecuteInLock(LockType.READ, () =>
         {
-            holidayGroups = IZaldeTiaApp.Instance.DataManager.GetHolidayGroupList(null, HolidayGroupEntity.OrderBy.BY_ID, EntityOrder.ASC, -1);
+            holidayGroups = IZaldeTiaApp.Instance.DataManager.GetHolidayGroupList(null, HolidayGroupEntity.OrderBy.NAME, EntityOrder.ASC, -1);
         });
 
         // Add all entities to the internal list.
@@ -200,7 +200,7 @@ internal class HolidayGroupDataGridFiller : IEditableDataGridFiller<HolidayGroup
                     {
                         HolidayGroupId = holidayGroup.Id
                     },
-                    HolidayEntity.OrderBy.BY_NAME,
+                    HolidayEntity.OrderBy.NAME,
                     EntityOrder.ASC,
                     -1);
             });

@@ -15,11 +15,11 @@ namespace ZaldeTia.Data.DataGridFiller
         bool CanShowSubDataGrid { get; set; }
 
         string GetCellValue(int row, int cell);
-        object GetSourceEntity(int row);
+        object? GetSourceEntity(int row);
         /// <summary>
         /// May return null when a row has no nested grid.
         /// </summary>
-        Task<IDataGridFiller> GetSubDataGridFillerAsync(int row);
+        Task<IDataGridFiller?> GetSubDataGridFillerAsync(int row);
         Task LoadAsync();
         int IndexOf(object entity);
     }

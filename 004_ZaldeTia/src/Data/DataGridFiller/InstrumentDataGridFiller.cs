@@ -180,7 +180,7 @@ internal class InstrumentDataGridFiller : IEditableDataGridFiller<InstrumentEnti
             {
                 // The query orders by Id, but the grid's current sort column may differ, so the
                 // list is re-sorted after loading.
-                _entities.AddRange(IZaldeTiaApp.Instance.DataManager.GetInstrumentList(null, InstrumentEntity.OrderBy.BY_ID, EntityOrder.ASC, -1));
+                _entities.AddRange(IZaldeTiaApp.Instance.DataManager.GetInstrumentList(null, InstrumentEntity.OrderBy.NAME, EntityOrder.ASC, -1));
             });
         }, "Loading instruments");
 

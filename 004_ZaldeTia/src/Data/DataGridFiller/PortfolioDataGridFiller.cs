@@ -189,7 +189,7 @@ internal class PortfolioDataGridFiller : IRangeEditableDataGridFiller<PortfolioE
         {
             Utils.ExecuteInLock(LockType.READ, () =>
             {
-                entities = IZaldeTiaApp.Instance.DataManager.GetTransactionList(new TransactionEntity.Filters { PositionId = position.Id }, TransactionEntity.OrderBy.Date, EntityOrder.ASC);
+                entities = IZaldeTiaApp.Instance.DataManager.GetTransactionList(new TransactionEntity.Filters { PositionId = position.Id }, TransactionEntity.OrderBy.DATE, EntityOrder.ASC);
             });
         }, "Loading transactions for position " + position.Instrument.ShortName);
         return entities;
@@ -315,7 +315,7 @@ internal class PortfolioDataGridFiller : IRangeEditableDataGridFiller<PortfolioE
                     IEnumerable<TransactionEntity> filteredTransactions = transactions.Where(value => value.Date < s_earningsPerformanceDates[i]);
 
                     // substract the part that comes from the transactions made since the reference date
-                    decimal? value = PerformanceCalculator.CalculatePortfolioPerformance(positions, filteredTransactions, wrapper.Portfolio.Currency, referenceDate: s_earningsPerformanceDates[i]);
+                    decimal? value = PerformanceCalculator.CalculatePortfolioPerformance(positions, filteredTransactions, wrapper.Portfolio.Currency, date: s_earningsPerformanceDates[i]);
                     // Same rule as earnings: the period figure is the total performance minus the
                     // performance as of the reference date, and null on either side propagates.
                     wrapper.Performance[i + 1] = wrapper.Performance[0] - value;

@@ -142,7 +142,7 @@ internal class PositionDataGridFiller : IRangeEditableDataGridFiller<PositionEnt
         _sorter = new DataGridFillerSorter<PositionEntityWrapper>(_entities, s_columns)
         {
             ColumnIndex = 1,
-            Order = EntityOrder.ASCENDING,
+            Order = EntityOrder.ASC,
         };
     }
 
@@ -186,8 +186,8 @@ internal class PositionDataGridFiller : IRangeEditableDataGridFiller<PositionEnt
                     {
                         PortfolioId = _portfolio.Id,
                     },
-                    PositionEntity.OrderBy.NONE,
-                    EntityOrder.ASCENDING,
+                    PositionEntity.OrderBy.INSTRUMENT_NAME,
+                    EntityOrder.ASC,
                     -1);
             });
         }, $"Loading positions for portfolio {_portfolio.Name}");
@@ -282,8 +282,8 @@ internal class PositionDataGridFiller : IRangeEditableDataGridFiller<PositionEnt
                 {
                     PositionId = wrapper.Position.Id,
                 },
-                TransactionEntity.OrderBy.NONE,
-                EntityOrder.DESCENDING,
+                TransactionEntity.OrderBy.DATE,
+                EntityOrder.DESC,
                 -1);
         });
         return transactionEntities;

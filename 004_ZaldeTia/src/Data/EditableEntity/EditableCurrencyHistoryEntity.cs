@@ -48,6 +48,13 @@ internal sealed class EditableCurrencyHistoryEntity : CurrencyHistoryEntity, IEd
         return this;
     }
 
+    // The untyped setters forward to the typed ones here, not as default bodies in the interface:
+    // Mono cannot lay out a class whose generic interface overrides its base's members.
+    IEditableHistoryEntity<CurrencyHistoryEntity> IEditableHistoryEntity<CurrencyHistoryEntity>.SetDate(DateTime date) => SetDate(date);
+    IEditableHistoryEntity<CurrencyHistoryEntity> IEditableHistoryEntity<CurrencyHistoryEntity>.SetValue(decimal value) => SetValue(value);
+    IEditableHistoryEntity<CurrencyHistoryEntity> IEditableHistoryEntity<CurrencyHistoryEntity>.SetSourceType(HistorySource sourceType) => SetSourceType(sourceType);
+    IEditableHistoryEntity<CurrencyHistoryEntity> IEditableHistoryEntity<CurrencyHistoryEntity>.SetSourceId(EntityId sourceId) => SetSourceId(sourceId);
+
     /// <summary>
     /// The currency reference is unwrapped first so the saved point refers to the plain currency,
     /// not an editable wrapper.

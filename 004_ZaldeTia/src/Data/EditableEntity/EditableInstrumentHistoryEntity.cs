@@ -48,6 +48,13 @@ internal sealed class EditableInstrumentHistoryEntity : InstrumentHistoryEntity,
         return this;
     }
 
+    // The untyped setters forward to the typed ones here, not as default bodies in the interface:
+    // Mono cannot lay out a class whose generic interface overrides its base's members.
+    IEditableHistoryEntity<InstrumentHistoryEntity> IEditableHistoryEntity<InstrumentHistoryEntity>.SetDate(DateTime date) => SetDate(date);
+    IEditableHistoryEntity<InstrumentHistoryEntity> IEditableHistoryEntity<InstrumentHistoryEntity>.SetValue(decimal value) => SetValue(value);
+    IEditableHistoryEntity<InstrumentHistoryEntity> IEditableHistoryEntity<InstrumentHistoryEntity>.SetSourceType(HistorySource sourceType) => SetSourceType(sourceType);
+    IEditableHistoryEntity<InstrumentHistoryEntity> IEditableHistoryEntity<InstrumentHistoryEntity>.SetSourceId(EntityId sourceId) => SetSourceId(sourceId);
+
     /// <summary>
     /// The instrument reference is unwrapped first so the saved point refers to the plain
     /// instrument, not an editable wrapper.

@@ -33,7 +33,7 @@ internal static class ReferenceCurrencyChanger
         return;
 
       List<CurrencyHistoryEntity> newReferenceCurrencyHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = newReferenceCurrency.Id });
-      List<CurrencyHistoryEntity> oldReferenceCurrencyHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = oldReferenceCurrency.Id }, CurrencyHistoryEntity.OrderBy.Date, EntityOrder.DESCENDING);
+      List<CurrencyHistoryEntity> oldReferenceCurrencyHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = oldReferenceCurrency.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC);
       List<EditableCurrencyHistoryEntity> newReferenceCurrencyHistoryInOldCurrency = new(); // newReferenceCurrencyHistory which will be in old currency (instead of desired new currency)
       foreach (var historyRecord in newReferenceCurrencyHistory)
       {
@@ -270,8 +270,8 @@ internal static class ReferenceCurrencyChanger
 
   private static decimal ApproximateCurrencyValue(CurrencyHistoryEntity pastRecord, CurrencyHistoryEntity futureRecord, DateTime dateTime)
   {
-    ArgumentNullException.ThrowIfNull(pastRecord, nameof(pastRecord));
-    ArgumentNullException.ThrowIfNull(futureRecord, nameof(futureRecord));
+    if (pastRecord is null) throw new ArgumentNullException(nameof(pastRecord));
+    if (futureRecord is null) throw new ArgumentNullException(nameof(futureRecord));
 
     if (pastRecord.Date > dateTime || futureRecord.Date < dateTime)
       throw new ArgumentException($"Date values of arguments are not in order {nameof(pastRecord)} - {nameof(dateTime)} - {nameof(futureRecord)}.");

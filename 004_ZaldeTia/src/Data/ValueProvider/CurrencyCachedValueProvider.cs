@@ -12,7 +12,7 @@ namespace ZaldeTia.Data.ValueProvider
         private bool _isReferenceCurrencySet = true;
         private CurrencyEntity _referenceCurrency = null;
 
-        protected sealed override IEnumerable<CurrencyHistoryEntity> GetHistoryEntitiesInRange(CurrencyEntity entity, DateTime startDateTime, DateTime endDateTime)
+        protected sealed override IEnumerable<IHistoryEntity> GetHistoryEntitiesInRange(CurrencyEntity entity, DateTime startDateTime, DateTime endDateTime)
         {
             IEnumerable<CurrencyHistoryEntity> history = null;
             Utils.ExecuteInLock(LockType.READ, () =>
@@ -23,7 +23,7 @@ namespace ZaldeTia.Data.ValueProvider
                         CurrencyId = entity.Id,
                         DateGreaterThanOrEqualTo = startDateTime,
                         DateLowerThanOrEqualTo = endDateTime
-                    }, CurrencyHistoryEntity.OrderBy.Date, EntityOrder.Ascending);
+                    }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
             });
             return history!;
         }

@@ -4,7 +4,7 @@ namespace ZaldeTia.Data.ValueProvider
 {
     public class InstrumentCachedValueProvider : CachedValueProvider<InstrumentEntity>, IInstrumentValueProvider
     {
-        protected sealed override IEnumerable<InstrumentHistoryEntity> GetHistoryEntitiesInRange(InstrumentEntity entity, DateTime startDateTime, DateTime endDateTime)
+        protected sealed override IEnumerable<IHistoryEntity> GetHistoryEntitiesInRange(InstrumentEntity entity, DateTime startDateTime, DateTime endDateTime)
         {
             IEnumerable<InstrumentHistoryEntity> history = null;
             Utils.ExecuteInLock(LockType.READ, () =>
@@ -15,7 +15,7 @@ namespace ZaldeTia.Data.ValueProvider
                         InstrumentId = entity.Id,
                         DateGreaterThanOrEqualTo = startDateTime,
                         DateLowerThanOrEqualTo = endDateTime
-                    }, InstrumentHistoryEntity.OrderBy.Date, EntityOrder.Ascending);
+                    }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
             });
             return history!;
         }

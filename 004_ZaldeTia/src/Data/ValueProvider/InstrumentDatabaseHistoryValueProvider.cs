@@ -45,7 +45,7 @@ namespace ZaldeTia.Data.ValueProvider
                     {
                         InstrumentId = instrument.Id,
                         DateLowerThanOrEqualTo = dateTime
-                    }, InstrumentHistoryEntity.OrderBy.Date, EntityOrder.Descending, 1);
+                    }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
                 if (queryResult.Count > 0) historyRecord = queryResult[0];
             });
             return historyRecord!;

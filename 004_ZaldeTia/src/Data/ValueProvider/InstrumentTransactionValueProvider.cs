@@ -36,7 +36,7 @@ namespace ZaldeTia.Data.ValueProvider
 
             // Records sourced from transactions are skipped by stepping one second before each one
             // until another kind of record or nothing is found.
-            while (historyRecord != null && historyRecord.SourceType == HistorySource.Transaction)
+            while (historyRecord != null && historyRecord.SourceType == HistorySource.TRANSACTION)
                 historyRecord = _overridenProvider.GetHistoryRecordForDate(instrument, historyRecord.Date.AddSeconds(-1));
 
             decimal result = historyRecord?.Value ?? decimal.Zero;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace ZaldeTia.UI.Component
 {
-    class EnhancedTrackerPlotView : PlotView
+    class EnhancedTrackerPlotView : PlotView, IPlotView
     {
         [NonSerialized]
         private Label _trackerLabel;

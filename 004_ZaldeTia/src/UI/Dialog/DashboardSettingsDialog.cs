@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace ZaldeTia.UI.Dialog
 {
 	[ToolboxItem(false)]
-	public partial class DashboardSettingsDialog : UserControl, IEntityScreen<DashboardEntity>
+	public partial class DashboardSettingsDialog : UserControl, IEntityScreen<DashboardEntity>, ICloseableScreen
 	{
 		public UserControl UserControl => this;
 
@@ -27,7 +27,7 @@ namespace ZaldeTia.UI.Dialog
 		public DashboardSettingsDialog(DashboardEntity dashboardEntity, int minWidth)
 			: this()
 		{
-			ArgumentNullException.ThrowIfNull(dashboardEntity);
+			if (dashboardEntity is null) throw new ArgumentNullException(nameof(dashboardEntity));
 			if (minWidth <= 0 || minWidth > this.numericUpDownWidth.Maximum)
 				throw new ArgumentOutOfRangeException(nameof(minWidth));
 

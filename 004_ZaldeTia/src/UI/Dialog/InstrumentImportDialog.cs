@@ -82,12 +82,12 @@ namespace ZaldeTia.UI.Dialog
 
                         _marketEntities.AddRange(
                             dataManager.GetMarketList(
-                                null, MarketEntity.OrderBy.NAME, EntityOrder.ASCENDING, -1
+                                null, MarketEntity.OrderBy.NAME, EntityOrder.ASC, -1
                             )
                         );
                         _currencyEntities.AddRange(
                             dataManager.GetCurrencyList(
-                                null, CurrencyEntity.OrderBy.EXTENDED_NAME, EntityOrder.ASCENDING, -1
+                                null, CurrencyEntity.OrderBy.NAME, EntityOrder.ASC, -1
                             )
                         );
                         SettingEntity? intradaySetting = dataManager.GetSetting(
@@ -571,7 +571,7 @@ namespace ZaldeTia.UI.Dialog
                             {
                                 EditableDownloaderTaskEntity downloaderTask = CreateDownloaderTask(
                                     instrument,
-                                    DownloadResolution.INTRADAY,
+                                    DownloadResolution.EXACT_TIME,
                                     downloaderPlugin.Id,
                                     downloadTasksConfiguration
                                 );

@@ -1,4 +1,3 @@
-using ZaldeTia.UI.Model;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
@@ -11,7 +10,7 @@ namespace ZaldeTia.UI.Dialog
         {
             public readonly Action AsyncAction;
             public readonly string Text;
-            public TaskCompletionSource TaskCompletion = new();
+            public TaskCompletionSource<object?> TaskCompletion = new();
             public LoadingAction(Action asyncAction, string text)
             {
                 AsyncAction = asyncAction;
@@ -49,7 +48,7 @@ namespace ZaldeTia.UI.Dialog
                 if (s_loadingDialog?.IsDisposed ?? true)
                 {
                     s_loadingDialog = new LoadingDialogControl();
-                    s_loadingForm.SwitchScreen(s_loadingDialog, clearPreviousData: true);
+                    s_loadingForm.SwitchScreen(s_loadingDialog, disposePrevious: true);
                 }
 
                 if (s_thread is null)
@@ -162,7 +161,7 @@ namespace ZaldeTia.UI.Dialog
             try
             {
                 action.AsyncAction.Invoke();
-                action.TaskCompletion.SetResult();
+                action.TaskCompletion.SetResult(null);
             }
             catch (Exception ex)
             {

@@ -13,7 +13,7 @@ using ZaldeTia.UI.Dialog;
 using ZaldeTia.UI.Updater;
 
 [ToolboxItem(false)]
-public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyEntity>
+public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyEntity>, ICloseableScreen
 {
     #region Constants
 
@@ -133,7 +133,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
             .SetDate(dateTimePickerHistoryDate.Value)
             .SetValue(decimal.Parse(textBoxHistoryPrice.Text.Trim()))
             .SetCurrency(_displayedEntity!)
-            .SetSourceType(HistorySource.USER);
+            .SetSourceType(HistorySource.MANUAL);
 
         int index = _historyFiller!.Add(newEntity);
         _modifiedHistory.Add(newEntity);
@@ -159,7 +159,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
             .SetDate(dateTimePickerHistoryDate.Value)
             .SetValue(decimal.Parse(textBoxHistoryPrice.Text.Trim()))
             .SetCurrency(_displayedEntity!)
-            .SetSourceType(HistorySource.USER);
+            .SetSourceType(HistorySource.MANUAL);
 
         int newIndex = _historyFiller!.Update(editableEntity);
 
@@ -319,7 +319,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
         dateTimePickerCloseTime.Value = _displayedEntity!.CloseTime!.Value;
 
         int firstDayOfWeek = (int)horizontalCheckedListBoxWorkingDays.Items[0]!;
-        foreach (DayOfWeek day in Enum.GetValues<DayOfWeek>())
+        foreach (DayOfWeek day in (DayOfWeek[])Enum.GetValues(typeof(DayOfWeek)))
         {
             // Maps each day to its position in the list, which starts at the first item's day. For
             // example, if the list starts on Monday (1), Sunday (0) goes to (0 + 7 - 1) % 7 = 6,
@@ -342,7 +342,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
         comboBoxHolidays.DataSource = null;
         comboBoxHolidays.DataSource = _holidays;
         // The selection becomes null when no group matches the id.
-        comboBoxHolidays.SelectedItem = _holidays.FirstOrDefault(holiday => holiday?.Id == selectedHolidayGroupId, null!);
+        comboBoxHolidays.SelectedItem = _holidays.FirstOrDefault(holiday => holiday?.Id == selectedHolidayGroupId);
     }
 
     private void FillGuiHistory()
@@ -440,7 +440,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
             selectedHolidays = (HolidayGroupEntity)comboBoxHolidays.SelectedItem!;
         }
 
-        CurrencyHistoryEntity? mostRecentHistoryRecord = _historyFiller!.Entities.MaxBy(e => e.Date);
+        CurrencyHistoryEntity? mostRecentHistoryRecord = _historyFiller!.Entities.OrderByDescending(e => e.Date).FirstOrDefault();
 
         EditableCurrencyEntity editableCurrencyEntity = _displayedEntity!.AsEditable()
                 .SetName(textBoxName.Text)
@@ -469,7 +469,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
                         {
                             //check if user modified the most recent value will be overwritten
                             //in this case we want to keep the change
-                            var tmp = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = editableCurrencyEntity.Id }, CurrencyHistoryEntity.OrderBy.BY_DATE, EntityOrder.DESCENDING, 1);
+                            var tmp = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = editableCurrencyEntity.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
                             if (tmp.Count != 0)
                             {
                                 CurrencyHistoryEntity entity = tmp[0];
@@ -500,7 +500,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
 
                     // Added after the transaction completes, so listeners are only told about the
                     // currency once its changes are committed.
-                    dataChangedArgs.AddChangedEntity(editableCurrencyEntity.BaseEntity, isNew ? DataChangeType.ADD : DataChangeType.MODIFICATION);
+                    dataChangedArgs.AddChangedEntity(editableCurrencyEntity.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
 
                     EntityUtils.NotifyDataChange(this, dataChangedArgs);
                 });
@@ -529,7 +529,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
             bool isNew = entity.IsNew;
             entity.Save(dataManager);
             CurrencyHistoryEntity entityBase = entity.BaseEntity;
-            dataChangedEventArgs.AddChangedEntity(entityBase, isNew ? DataChangeType.ADD : DataChangeType.MODIFICATION);
+            dataChangedEventArgs.AddChangedEntity(entityBase, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
         }
     }
 
@@ -578,8 +578,8 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
 
         bool isItemFocused = multiLevelDataGridViewHistory.SelectedIndices.Count == 1;
         bool isItemSelected = multiLevelDataGridViewHistory.SelectedIndices.Count > 0;
-        bool isOnlyUserItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.USER);
-        bool isOnlyNotFileItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.USER, HistorySource.DOWNLOADER);
+        bool isOnlyUserItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.MANUAL);
+        bool isOnlyNotFileItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.MANUAL, HistorySource.DOWNLOAD);
         buttonHistoryAdd.Enabled = !isDisplayedReference;
         // Modify needs exactly one selected row, and it must have been entered by the user.
         buttonHistoryUpdate.Enabled = isItemFocused && isOnlyUserItemSelected && !isDisplayedReference;

@@ -241,16 +241,16 @@ public class CurrencyListScreen : UserControl, IScreen
         if (currency == null)
             return;
 
-        // This is a daily percentage chart covering 30 days, so it has one point per day for 30
+        // This is a daily price chart covering 30 days, so it has one point per day for 30
         // days. The range end is left at its default.
         var graphEntity = GraphEntity.CreateNew().AsEditable()
-            .SetType(GraphType.Pecentage)
+            .SetType(GraphType.PRICE)
             .SetRangeEnd(default)
             .SetRangeLength(30)
-            .SetInterval(GraphInterval.Day);
+            .SetInterval(GraphInterval.DAY);
 
         var graphSeries = GraphSeriesEntity.CreateNew().AsEditable()
-            .SetEntityType(EntityType.Currency)
+            .SetEntityType(EntityType.CURRENCY)
             .SetEntityId(currency.Id)
             .SetGraph(graphEntity);
 

@@ -4,7 +4,6 @@ using ZaldeTia.Data;
 using ZaldeTia.Data.EditableEntity;
 using ZaldeTia.UI.Component.Widget;
 using ZaldeTia.UI.Dialog;
-using ZaldeTia.UI.Resources;
 using ZaldeTia.UI.Updater;
 using ZaldeTia.UI.Widget;
 using System.ComponentModel;

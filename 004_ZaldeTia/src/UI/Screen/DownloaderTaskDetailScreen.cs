@@ -9,7 +9,7 @@ using ZaldeTia.UI.Dialog;
 namespace ZaldeTia.UI.Screen
 {
     [ToolboxItem(false)]
-    public class DownloaderTaskDetailScreen : UserControl, IEntityScreen<DownloaderTaskEntity>
+    public class DownloaderTaskDetailScreen : UserControl, IEntityScreen<DownloaderTaskEntity>, ICloseableScreen
     {
         private IScreen? _previousScreen;
         private bool _isEntityLoaded = false;
@@ -87,7 +87,7 @@ namespace ZaldeTia.UI.Screen
                         // Load entity info
                         if (!_isEntityLoaded)
                         {
-                            IList<DownloaderTaskEntity> taskList = dataMgr.GetDownloaderTaskList(new DownloaderTaskEntity.Filters { Id = _displayedEntity!.Id }, DownloaderTaskEntity.OrderBy.ID, EntityOrder.ASCENDING, -1);
+                            IList<DownloaderTaskEntity> taskList = dataMgr.GetDownloaderTaskList(new DownloaderTaskEntity.Filters { Id = _displayedEntity!.Id }, DownloaderTaskEntity.OrderBy.NAME, EntityOrder.ASC, -1);
                             // A missing task ends loading with an error, and the screen returns to
                             // the previous one.
                             if (taskList.Count == 0)
@@ -251,7 +251,7 @@ namespace ZaldeTia.UI.Screen
                     Utils.ExecuteInLock(LockType.WRITE, () =>
                     {
                         editableTask.Save(IZaldeTiaApp.Instance.DataManager);
-                        this.NotifyDataChange(editableTask.BaseEntity, isNew ? DataChangeType.ADDED : DataChangeType.MODIFIED);
+                        this.NotifyDataChange(editableTask.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
                     });
                 }
                 catch (Exception ex)
@@ -291,7 +291,7 @@ namespace ZaldeTia.UI.Screen
         {
             // force bypasses the close checks, so callers must already have handled unsaved
             // changes.
-            BaseForm!.SwitchScreen(PreviousScreen!, force: true, closeThis: false);
+            BaseForm!.SwitchScreen(PreviousScreen!, disposePrevious: true, askForClose: false);
         }
 
         private void comboBoxDownloader_SelectedIndexChanged(object? sender, EventArgs e)

@@ -22,7 +22,7 @@ using System.Windows.Forms;
 namespace ZaldeTia.UI.Screen
 {
     [ToolboxItem(false)]
-    public class GraphEditorScreen : UserControl, IEntityScreen<GraphEntity>
+    public class GraphEditorScreen : UserControl, IEntityScreen<GraphEntity>, ICloseableScreen
     {
         private static readonly string TABLE_ID = "graph-editor-series";
 
@@ -217,7 +217,7 @@ namespace ZaldeTia.UI.Screen
         {
             int newSelectedIndex = -1;
             int currentIndex = -1;
-            foreach (var value in Enum.GetValues<EnumType>())
+            foreach (var value in (EnumType[])Enum.GetValues(typeof(EnumType)))
             {
                 currentIndex++;
                 if (Equals(value, selectedValue))
@@ -357,7 +357,7 @@ namespace ZaldeTia.UI.Screen
 
                             // Change notices are raised only after the transaction commits, and
                             // with this screen as sender so its own handler ignores them.
-                            dataChangedArgs.AddChangedEntity(graphEntity.BaseEntity, isNew ? DataChangeType.CREATION : DataChangeType.MODIFICATION);
+                            dataChangedArgs.AddChangedEntity(graphEntity.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
                             EntityUtils.NotifyDataChange(this, dataChangedArgs);
                         });
                     }
@@ -390,7 +390,7 @@ namespace ZaldeTia.UI.Screen
 
             foreach (var series in _modifiedSeries)
             {
-                dataChangedArgs.AddChangedEntity(series.BaseEntity, series.IsNew ? DataChangeType.CREATION : DataChangeType.MODIFICATION);
+                dataChangedArgs.AddChangedEntity(series.BaseEntity, series.IsNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
                 series.Save(dataManager);
             }
         }
@@ -528,7 +528,7 @@ namespace ZaldeTia.UI.Screen
                 var series = GraphSeriesEntity.CreateNew().AsEditable()
                     .SetGraph(_displayedEntity)
                     .SetNumber(lastNumber)
-                    .SetType(graphType == GraphType.PRICE ? GraphSeriesType.LINE : GraphSeriesType.LINE_WITH_MARKERS)
+                    .SetType(graphType == GraphType.PRICE ? GraphSeriesType.LINE : GraphSeriesType.LINE_MARKERS)
                     .SetEntityType(GetEntityTypeFromEntity(entity))
                     .SetEntityId(entity.Id);
 
@@ -806,7 +806,7 @@ namespace ZaldeTia.UI.Screen
 
         private static LineSeriesConfig GenerateDefaultSeriesConfig(GraphSeriesType seriesType, int number) => seriesType switch
         {
-            GraphSeriesType.LINE_WITH_MARKERS => LineWithMarkersSeriesConfig.GenerateDefaultConfig(number),
+            GraphSeriesType.LINE_MARKERS => LineWithMarkersSeriesConfig.GenerateDefaultConfig(number),
             _ => LineSeriesConfig.GenerateDefaultConfig(number),
         };
 

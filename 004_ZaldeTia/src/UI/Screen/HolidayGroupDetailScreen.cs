@@ -24,7 +24,7 @@ namespace ZaldeTia.UI.Screen
     /// pointing that there is no need to load the holiday group from the database.
     /// </summary>
     [ToolboxItem(false)]
-    public partial class HolidayGroupDetailScreen : UserControl, IEntityScreen<HolidayGroupEntity>
+    public partial class HolidayGroupDetailScreen : UserControl, IEntityScreen<HolidayGroupEntity>, ICloseableScreen
     {
         /// <summary>
         /// This is the key under which this grid's table configuration is stored and read.
@@ -278,7 +278,7 @@ namespace ZaldeTia.UI.Screen
 
                         // The group is added to the change notice only after the transaction has
                         // finished. Listeners are told in the same write lock.
-                        dataChangedArgs.AddChangedEntity(groupEntity.BaseEntity, isNew ? DataChangeType.CREATION : DataChangeType.MODIFICATION);
+                        dataChangedArgs.AddChangedEntity(groupEntity.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
                         // This screen is passed as the sender, so App_DataChanged on this same
                         // screen ignores the notice.
                         EntityUtils.NotifyDataChange(this, dataChangedArgs);
@@ -307,7 +307,7 @@ namespace ZaldeTia.UI.Screen
                 // IsNew is read before Save for the same reason, to pick the change type.
                 bool isNew = holidayEntity.IsNew;
                 holidayEntity.Save(dataManager);
-                dataChangedEventArgs.AddChangedEntity(holidayEntity.BaseEntity, isNew ? DataChangeType.CREATION : DataChangeType.MODIFICATION);
+                dataChangedEventArgs.AddChangedEntity(holidayEntity.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
             }
         }
 
@@ -339,7 +339,7 @@ namespace ZaldeTia.UI.Screen
             };
         }
 
-        public void CloseScreen() => BaseForm.SwitchScreen(_previousScreen, disposePresent: true, addToHistory: false);
+        public void CloseScreen() => BaseForm.SwitchScreen(_previousScreen, disposePrevious: true, askForClose: false);
 
         #region Event handlers
 

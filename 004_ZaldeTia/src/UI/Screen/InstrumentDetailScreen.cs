@@ -16,7 +16,7 @@ using ZaldeTia.UI.Updater;
 namespace ZaldeTia.UI.Screen
 {
     [System.ComponentModel.ToolboxItem(false)]
-    public class InstrumentDetailScreen : UserControl, IEntityScreen<InstrumentEntity>
+    public class InstrumentDetailScreen : UserControl, IEntityScreen<InstrumentEntity>, ICloseableScreen
     {
         public UserControl UserControl { get { return this; } }
         public IScreen PreviousScreen { get => _previousScreen; set => _previousScreen = value; }
@@ -295,7 +295,7 @@ namespace ZaldeTia.UI.Screen
                         {
                             if (!isNew)
                             {
-                                InstrumentHistoryEntity storedHistoryEntity = dataManager.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters() { InstrumentId = editableInstrumentEntity.Id }, order: EntityOrder.DESC, limit: 1).FirstOrDefault();
+                                InstrumentHistoryEntity storedHistoryEntity = dataManager.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters() { InstrumentId = editableInstrumentEntity.Id }, order: EntityOrder.DESC, maxResults: 1).FirstOrDefault();
                                 // Only a stored record newer than the newest one on screen
                                 // overrides the price, and only if it is not queued for deletion,
                                 // so a later downloaded price is not replaced by an older user
@@ -319,7 +319,7 @@ namespace ZaldeTia.UI.Screen
                         // The notification is sent only after the transaction completes, and it is
                         // sent with this screen as sender, so App_DataChanged ignores the screen's
                         // own save.
-                        dataChangedArgs.AddChangedEntity(editableInstrumentEntity.BaseEntity, isNew ? DataChangeType.CREATION : DataChangeType.MODIFICATION);
+                        dataChangedArgs.AddChangedEntity(editableInstrumentEntity.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
                         EntityUtils.NotifyDataChange(this, dataChangedArgs);
                     });
                 }
@@ -345,7 +345,7 @@ namespace ZaldeTia.UI.Screen
             {
                 bool isNew = modifiedEntity.IsNew;
                 modifiedEntity.Save(dm);
-                dataChangedEventArgs.AddChangedEntity(modifiedEntity.BaseEntity, isNew ? DataChangeType.CREATION : DataChangeType.MODIFICATION);
+                dataChangedEventArgs.AddChangedEntity(modifiedEntity.BaseEntity, isNew ? DataChangeType.ADDITION : DataChangeType.MODIFICATION);
             }
         }
 
@@ -386,8 +386,8 @@ namespace ZaldeTia.UI.Screen
             bool historyContendsData = _historyFiller.RowCount != 0;
             bool singleSelectedInHistoryGrid = multiLevelDataGridViewHistory.SelectedIndices.Count == 1;
             bool multipleSelectedInHistoryGrid = multiLevelDataGridViewHistory.SelectedIndices.Count > 0;
-            bool allSelectedInHistoryAreFromUser = multipleSelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.USER);
-            bool allSelectedInHistoryAreNotComputed = multipleSelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.USER, HistorySource.DATABASE);
+            bool allSelectedInHistoryAreFromUser = multipleSelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.MANUAL);
+            bool allSelectedInHistoryAreNotComputed = multipleSelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.MANUAL, HistorySource.DOWNLOAD);
 
             // The currency cannot be changed once any history row exists. The designer starts the
             // combo box disabled, and this line sets its real state.
@@ -467,7 +467,7 @@ namespace ZaldeTia.UI.Screen
                 .SetDate(dateTimePickerHistoryDate.Value)
                 .SetValue(decimal.Parse(textBoxHistoryPrice.Text.Trim()))
                 .SetInstrument(_displayedEntity)
-                .SetSourceType(HistorySource.USER);
+                .SetSourceType(HistorySource.MANUAL);
 
             int row = _historyFiller.Add(editableEntity);
             // New rows go into the pending list and are written only when Save runs.
@@ -488,7 +488,7 @@ namespace ZaldeTia.UI.Screen
                 .SetDate(dateTimePickerHistoryDate.Value)
                 .SetValue(decimal.Parse(textBoxHistoryPrice.Text.Trim()))
                 .SetInstrument(_displayedEntity)
-                .SetSourceType(HistorySource.USER);
+                .SetSourceType(HistorySource.MANUAL);
 
             int row = _historyFiller.Update(editableEntity);
             // The entity is removed and then added again, so it appears only once in the pending

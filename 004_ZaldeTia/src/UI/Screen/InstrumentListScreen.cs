@@ -143,16 +143,16 @@ public partial class InstrumentListScreen : UserControl, IScreen
         // Opens a price graph of the last 30 days at daily steps, ending now (null end), priced in
         // the instrument's own currency.
         var graph = GraphEntity.CreateNew().AsEditable()
-            .SetType(GraphType.Price)
+            .SetType(GraphType.PRICE)
             .SetRangeEnd(null)
             .SetRangeLength(30.0)
-            .SetInterval(GraphInterval.Day)
+            .SetInterval(GraphInterval.DAY)
             .SetConfigJson(
                 JObject.FromObject(new PriceGraphConfig
                 { CurrencyId = instrument.Currency.Id }).ToString());
 
         var series = GraphSeriesEntity.CreateNew().AsEditable()
-            .SetEntityType(EntityType.Instrument)
+            .SetEntityType(EntityType.INSTRUMENT)
             .SetEntityId(instrument.Id)
             .SetGraph(graph);
 

@@ -3,7 +3,6 @@ using ZaldeTia.API.Entity;
 using ZaldeTia.Data;
 using ZaldeTia.Data.EditableEntity;
 using ZaldeTia.UI.Dialog;
-using ZaldeTia.UI.OxyPlotData;
 using ZaldeTia.UI.Updater;
 using System.ComponentModel;
 using System.Globalization;
@@ -11,7 +10,7 @@ using System.Globalization;
 namespace ZaldeTia.UI.Screen
 {
     [ToolboxItem(false)]
-    public class MarketDetailScreen : UserControl, IEntityScreen<MarketEntity>
+    public class MarketDetailScreen : UserControl, IEntityScreen<MarketEntity>, ICloseableScreen
     {
         public UserControl UserControl { get => this; }
 
@@ -140,7 +139,7 @@ namespace ZaldeTia.UI.Screen
             dateTimePickerOpenTime.Value = Utils.ConvertFromLocalTimeZone(_displayedEntity.OpenTime, SelectedTimeZone);
             dateTimePickerCloseTime.Value = Utils.ConvertFromLocalTimeZone(_displayedEntity.CloseTime, SelectedTimeZone);
             DayOfWeek firstListDay = (DayOfWeek)checkedListBoxWorkingDays.Items[0]!;
-            foreach (DayOfWeek day in Enum.GetValues<DayOfWeek>())
+            foreach (DayOfWeek day in (DayOfWeek[])Enum.GetValues(typeof(DayOfWeek)))
             {
                 // Maps each DayOfWeek to its row in the list, whose first item may not be Sunday.
                 // Example: if the list starts with Monday (1), Sunday (0) gives (0 + 7 - 1) % 7 =

@@ -15,15 +15,13 @@ using ZaldeTia.Data.ValueProvider;
 using ZaldeTia.UI.Component;
 using ZaldeTia.UI.Component.MultiLevelDataGridView;
 using ZaldeTia.UI.Dialog;
-using ZaldeTia.UI.Form;
 using ZaldeTia.UI.Updater;
-using ZaldeTia.UI.Utility;
 using IDataManager = ZaldeTia.API.IDataManager;
 
 namespace ZaldeTia.UI.Screen;
 
 [ToolboxItem(false)]
-public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
+public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>, ICloseableScreen
 {
     private static readonly string POSITION_TABLE_ID = "portfolio-detail-position";
     private static readonly string TRANSACTION_TABLE_ID = "portfolio-detail-transaction";
@@ -167,7 +165,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
                         }
                     }
                     _currencies = dataManager.GetCurrencyList();
-                    _instruments = dataManager.GetInstrumentList(null, InstrumentEntity.OrderBy.Name);
+                    _instruments = dataManager.GetInstrumentList(null, InstrumentEntity.OrderBy.NAME);
                     _referenceCurrency = EntityUtils.GetReferenceCurrency();
                 });
 
@@ -212,14 +210,14 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         // the same list object is assigned again after an in-place edit.
         comboBoxCurrency.DataSource = null;
         comboBoxCurrency.DataSource = _currencies;
-        comboBoxCurrency.SelectedItem = _currencies.FirstOrDefault(value => value?.Id == selectedId, null);
+        comboBoxCurrency.SelectedItem = _currencies.FirstOrDefault(value => value?.Id == selectedId);
     }
 
     private void FillGuiTransactionInstrument(EntityId? selectedId = null)
     {
         comboBoxTransactionInstrument.DataSource = null;
         comboBoxTransactionInstrument.DataSource = _instruments;
-        comboBoxTransactionInstrument.SelectedItem = _instruments.FirstOrDefault(value => value?.Id == selectedId, null);
+        comboBoxTransactionInstrument.SelectedItem = _instruments.FirstOrDefault(value => value?.Id == selectedId);
     }
 
     private void FillGuiPositions()
@@ -435,7 +433,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
                           InstrumentHistoryEntity.CreateNew())
                           .AsEditable()
                           .SetInstrument(position.Instrument)
-                          .SetSourceType(HistorySource.Transaction)
+                          .SetSourceType(HistorySource.TRANSACTION)
                           .SetSourceId(transactionBase.Id)
                           .SetDate(transactionBase.Date)
                           .SetValue(transactionBase.Price);
@@ -479,7 +477,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         };
     }
 
-    public void CloseScreen() => BaseForm.SwitchScreen(_previousScreen, toPreviousScreen: true, replaceOld: false);
+    public void CloseScreen() => BaseForm.SwitchScreen(_previousScreen, disposePrevious: true, askForClose: false);
 
     private void UpdateControlsStates()
     {
@@ -698,10 +696,10 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         var dataManager = IZaldeTiaApp.Instance.DataManager;
         var criteria = new InstrumentHistoryEntity.Filters
         {
-            HistorySourceType = HistorySource.Transaction,
+            HistorySourceType = HistorySource.TRANSACTION,
             HistorySourceId = transaction.Id
         };
-        var list = dataManager.GetInstrumentHistoryList(criteria, InstrumentHistoryEntity.OrderBy.Date, EntityOrder.Descending);
+        var list = dataManager.GetInstrumentHistoryList(criteria, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC);
         if (list.Count == 0) return null;
 
         return list[0];
@@ -900,7 +898,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         _updatePriceOnInstrumentSelection = false;
         try
         {
-            comboBoxTransactionInstrument.SelectedItem = ((IList<InstrumentEntity>)comboBoxTransactionInstrument.DataSource).FirstOrDefault(value => value?.Id == transaction.Position.Instrument.Id, null);
+            comboBoxTransactionInstrument.SelectedItem = ((IList<InstrumentEntity>)comboBoxTransactionInstrument.DataSource).FirstOrDefault(value => value?.Id == transaction.Position.Instrument.Id);
             SetTransactionDatePickerValue(transaction.Date);
             textBoxTransactionAmount.Text = transaction.Amount.ToString();
             textBoxTransactionPrice.Text = transaction.Price.ToString();
@@ -1203,7 +1201,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
             var modifiedInstruments = e.GetChangedEntities<InstrumentEntity>(DataChangeType.MODIFICATION);
             if (modifiedInstruments.Any())
             {
-                var affectedPositions = _positionFiller.Entities.IntersectBy(modifiedInstruments, p => p.Instrument);
+                var modifiedInstrumentsSet = new HashSet<InstrumentEntity>(modifiedInstruments);
+                var affectedPositions = _positionFiller.Entities.Where(p => modifiedInstrumentsSet.Contains(p.Instrument));
                 if (affectedPositions.Any())
                 {
                     state.PositionNeedRefresh = true;
@@ -1215,7 +1214,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
             {
                 // Unsaved positions whose instrument was deleted elsewhere are dropped together
                 // with their pending transactions, because they could not be saved.
-                var affectedPositions = _modifiedPositions.IntersectBy(removedInstruments, p => p.Instrument).ToList();
+                var removedInstrumentsSet = new HashSet<InstrumentEntity>(removedInstruments);
+                var affectedPositions = _modifiedPositions.Where(p => removedInstrumentsSet.Contains(p.Instrument)).ToList();
                 if (affectedPositions.Any())
                 {
                     state.PositionNeedRefresh = true;
@@ -1240,7 +1240,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         var instrumentWithChangedPrice = e.GetChangedEntities<InstrumentHistoryEntity>().Select(h => h.Instrument).Distinct().ToList();
         if (instrumentWithChangedPrice.Any())
         {
-            var affectedPositions = _positionFiller.Entities.IntersectBy(instrumentWithChangedPrice, p => p.Instrument);
+            var instrumentWithChangedPriceSet = new HashSet<InstrumentEntity>(instrumentWithChangedPrice);
+            var affectedPositions = _positionFiller.Entities.Where(p => instrumentWithChangedPriceSet.Contains(p.Instrument));
             state.PositionsForRecalculation = state.PositionsForRecalculation.Concat(affectedPositions);
         }
 
@@ -1258,7 +1259,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
             var modifiedCurrency = e.GetChangedEntities<CurrencyEntity>(DataChangeType.MODIFICATION);
             if (modifiedCurrency.Any())
             {
-                var affectedPositions = _positionFiller.Entities.IntersectBy(modifiedCurrency, p => p.Instrument.Currency);
+                var modifiedCurrencySet = new HashSet<CurrencyEntity>(modifiedCurrency);
+                var affectedPositions = _positionFiller.Entities.Where(p => modifiedCurrencySet.Contains(p.Instrument.Currency));
                 if (affectedPositions.Any())
                 {
                     state.PositionNeedRefresh = true;
@@ -1274,7 +1276,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         var affectedCurrencies = e.GetChangedEntities<CurrencyHistoryEntity>().Select(h => h.Currency).Distinct().ToList();
         if (affectedCurrencies.Any())
         {
-            var affectedPositions = _positionFiller.Entities.IntersectBy(affectedCurrencies, p => p.Instrument.Currency);
+            var affectedCurrenciesSet = new HashSet<CurrencyEntity>(affectedCurrencies);
+            var affectedPositions = _positionFiller.Entities.Where(p => affectedCurrenciesSet.Contains(p.Instrument.Currency));
             if (!affectedPositions.Any()) return true;
             state.PositionsForRecalculation = state.PositionsForRecalculation.Concat(affectedPositions);
 
@@ -1862,10 +1865,10 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         // control's thread.
         if (InvokeRequired)
         {
-            Invoke(() => BaseForm.SwitchScreen(_previousScreen, toPreviousScreen: true, replaceOld: false));
+            Invoke(() => BaseForm.SwitchScreen(_previousScreen, disposePrevious: true, askForClose: false));
             return;
         }
-        BaseForm.SwitchScreen(_previousScreen, toPreviousScreen: true, replaceOld: false);
+        BaseForm.SwitchScreen(_previousScreen, disposePrevious: true, askForClose: false);
     }
 
     protected override void Dispose(bool disposing)

@@ -12,7 +12,7 @@ using static ZaldeTia.API.Entity.Entity;
 using static ZaldeTia.Data.EditableEntity.EditableEntityExtension;
 using static ZaldeTia.Data.EntityUtils;
 using static ZaldeTia.UI.ScreenUtils;
-using static ZaldeTia.UI.Utils;
+using static ZaldeTia.Utils;
 
 namespace ZaldeTia.UI.Screen;
 
@@ -132,7 +132,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
         // - 1) % 7 = 6, the last row. The + 7 keeps the value from going negative before the
         // modulo.
         var su = (int)checkedListBoxCurrencyWorkingDays.Items[0];
-        foreach (var day in Enum.GetValues<DayOfWeek>()) {
+        foreach (var day in (DayOfWeek[])Enum.GetValues(typeof(DayOfWeek))) {
             checkedListBoxCurrencyWorkingDays.SetItemChecked(((int)day + 7 - su) % 7, currencyDefaultWorkingDays.IsSelected(day));
         }
 
@@ -376,7 +376,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
                     // throwing. A failed credential change leaves the current user in place.
                     IZaldeTiaApp.Instance.LoggedUser = loggedUser;
                     // Passing this as sender lets App_DataChanged ignore the screen's own save.
-                    NotifyDataChange(this, dataChangedArgs);
+                    EntityUtils.NotifyDataChange(this, dataChangedArgs);
                 });
             }
             catch (Exception e) {
@@ -426,7 +426,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
                 .SetDate(DefaultReferenceCurrencyDate)
                 .SetValue(1.0m)
                 .SetCurrency(currency)
-                .SetSourceType(HistorySource.UNKNOWN);
+                .SetSourceType(HistorySource.MANUAL);
 
             var editableCurrency = currency.AsEditable().SetValue(1.0m);
 
@@ -463,7 +463,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
     /// </summary>
     private HolidayGroupEntity GetSelectedHolidayGroup() {
         if (InvokeRequired) {
-            return Invoke(() => GetSelectedHolidayGroup());
+            return (HolidayGroupEntity)Invoke(new Func<HolidayGroupEntity>(GetSelectedHolidayGroup));
         }
         return (HolidayGroupEntity)comboBoxCurrencyHolidays.SelectedItem;
     }

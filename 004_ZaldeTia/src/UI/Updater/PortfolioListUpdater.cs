@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using ZaldeTia.Application.Service;
-using ZaldeTia.Application.Service.Calculator;
 using ZaldeTia.Data.DataGridFiller;
 using ZaldeTia.API.Entity;
-using ZaldeTia.Database.Repository;
-using ZaldeTia.DataAccess;
 using ZaldeTia.UI.Dialog;
 
 namespace ZaldeTia.UI.Updater

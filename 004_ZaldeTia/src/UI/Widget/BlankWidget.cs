@@ -1,4 +1,3 @@
-using ZaldeTia.UI.ViewModel;
 using System.ComponentModel;
 
 namespace ZaldeTia.UI.Widget

@@ -25,7 +25,7 @@ namespace ZaldeTia.UI.Widget
         private readonly Config _config;
         private GraphEntity? _graphEntity;
         private IReadOnlyCollection<GraphSeriesEntity>? _graphLines;
-        private GraphRange? _range;
+        private GraphRange _range;
         private readonly DataUpdateQueue _dataUpdateQueue;
 
         private List<IGraphSeriesProvider> _seriesProviders = new();
@@ -47,7 +47,7 @@ namespace ZaldeTia.UI.Widget
 
         public GraphWidget(string config) : this()
         {
-            ArgumentNullException.ThrowIfNull(config);
+            if (config is null) throw new ArgumentNullException(nameof(config));
 
             ConfigJson = config;
 
@@ -58,14 +58,14 @@ namespace ZaldeTia.UI.Widget
 
         public GraphWidget(GraphEntity graph) : this()
         {
-            ArgumentNullException.ThrowIfNull(graph);
+            if (graph is null) throw new ArgumentNullException(nameof(graph));
 
             _graphEntity = graph;
         }
 
         public GraphWidget(GraphEntity graph, IReadOnlyCollection<GraphSeriesEntity> lines) : this()
         {
-            ArgumentNullException.ThrowIfNull(graph);
+            if (graph is null) throw new ArgumentNullException(nameof(graph));
 
             _graphEntity = graph;
             _graphLines = lines;
@@ -98,7 +98,7 @@ namespace ZaldeTia.UI.Widget
                             GraphEntity.Filters filters = new();
                             filters.Id = _config.GraphId;
 
-                            IList<GraphEntity> graphs = dataManager.GetGraphList(filters, GraphEntity.OrderBy.None, EntityOrder.ASC, -1);
+                            IList<GraphEntity> graphs = dataManager.GetGraphList(filters, GraphEntity.OrderBy.NAME, EntityOrder.ASC, -1);
 
                             if (graphs.Count == 0)
                             {
@@ -110,7 +110,7 @@ namespace ZaldeTia.UI.Widget
 
                         // Series passed to the constructor are used as given. They are fetched
                         // only when none were supplied.
-                        if (_graphLines == null) _graphLines = IZaldeTiaApp.Instance.DataManager.GetGraphSeriesList(new() { GraphId = _graphEntity.Id }, GraphSeriesEntity.OrderBy.None, EntityOrder.ASC, -1);
+                        if (_graphLines == null) _graphLines = IZaldeTiaApp.Instance.DataManager.GetGraphSeriesList(new() { GraphId = _graphEntity.Id }, GraphSeriesEntity.OrderBy.NUMBER, EntityOrder.ASC, -1);
                     });
 
                     _range = new(_graphEntity.RangeEnd, _graphEntity.RangeLength);
@@ -146,7 +146,7 @@ namespace ZaldeTia.UI.Widget
             PlotModel model = InitializeModel(_seriesProviders, _valuesName, _valuesUnit);
 
             plotView!.Model = model;
-            model.Update(true);
+            ((IPlotModel)model).Update(true);
 
             plotView.Controller = InitializePlotController();
 
@@ -307,9 +307,9 @@ namespace ZaldeTia.UI.Widget
         {
             return graphType switch
             {
-                GraphType.Price => new PriceGraphInitializer(_graphEntity!),
-                GraphType.Earnings => new EarningsGraphInitializer(_graphEntity!),
-                GraphType.Performance => new PerformanceGraphInitializer(_graphEntity!),
+                GraphType.PRICE => new PriceGraphInitializer(_graphEntity!),
+                GraphType.EARNINGS => new EarningsGraphInitializer(_graphEntity!),
+                GraphType.PERFORMANCE => new PerformanceGraphInitializer(_graphEntity!),
                 _ => throw new NotImplementedException(),
             };
         }

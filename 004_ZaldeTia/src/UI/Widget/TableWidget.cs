@@ -67,7 +67,7 @@ namespace ZaldeTia.UI.Widget {
         /// <param name="config">Tabular widget configuration JSON</param>
         /// <exception cref="ArgumentNullException"></exception>
         public TableWidget(string config) : this() {
-            ArgumentNullException.ThrowIfNull(config, nameof(config));
+            if (config is null) throw new ArgumentNullException(nameof(config));
 
             _configJson = config;
             // Parsing throws for malformed JSON; a null result is turned into an

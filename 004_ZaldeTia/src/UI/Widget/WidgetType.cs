@@ -157,9 +157,9 @@ namespace ZaldeTia.UI.Widget {
 
             // Both factories are required, since GetSettingsControl and CreateWidget call them
             // without checks.
-            ArgumentNullException.ThrowIfNull(settingsProvider, nameof(settingsProvider));
+            if (settingsProvider is null) throw new ArgumentNullException(nameof(settingsProvider));
 
-            ArgumentNullException.ThrowIfNull(creator, nameof(creator));
+            if (creator is null) throw new ArgumentNullException(nameof(creator));
 
             this.Id = id;
             this.Name = name;

@@ -772,7 +772,7 @@ namespace ZaldeTia.UI.Component.MultiLevelDataGridView
             { 
                 // Clicking the sorted column again flips the order; a new column always starts
                 // ascending.
-                sorter.Order = sorter.Order == EntityOrder.Asc ? EntityOrder.Desc : EntityOrder.Asc;
+                sorter.Order = sorter.Order == EntityOrder.ASC ? EntityOrder.DESC : EntityOrder.ASC;
             }
             else
             {
@@ -781,7 +781,7 @@ namespace ZaldeTia.UI.Component.MultiLevelDataGridView
                 bool wasSorting = sorter.SuspendSorting();
 
                 sorter.ColumnIndex = e.ColumnIndex;
-                sorter.Order = EntityOrder.Asc;
+                sorter.Order = EntityOrder.ASC;
 
                 sorter.RestoreSorting(wasSorting);
             }
@@ -805,7 +805,7 @@ namespace ZaldeTia.UI.Component.MultiLevelDataGridView
 
         private static void SetColumnSortGlyph(DataGridViewColumn column, EntityOrder order)
         {
-            column.HeaderCell.SortGlyphDirection = order == EntityOrder.Asc ? SortOrder.Ascending : SortOrder.Descending;
+            column.HeaderCell.SortGlyphDirection = order == EntityOrder.ASC ? SortOrder.Ascending : SortOrder.Descending;
         }
 
         private static void RemoveColumnSortGlyph(DataGridViewColumn column)

@@ -46,7 +46,7 @@ public partial class GraphAddSeriesDialog : UserControl, IScreen, ICloseableScre
             {
                 Utils.ExecuteInLock(LockType.READ, () =>
                 {
-                    hierarchy = _graphType == GraphType.Price ? LoadPriceHierarchy() : LoadPortfolioHierarchy();
+                    hierarchy = _graphType == GraphType.PRICE ? LoadPriceHierarchy() : LoadPortfolioHierarchy();
                 });
             }
             catch (Exception e)
@@ -64,7 +64,7 @@ public partial class GraphAddSeriesDialog : UserControl, IScreen, ICloseableScre
 
         // In a price graph the roots are plain group nodes and cannot themselves be added;
         // otherwise each root is a portfolio entity.
-        FillTreeView(hierarchy!, _graphType != GraphType.Price);
+        FillTreeView(hierarchy!, _graphType != GraphType.PRICE);
     }
 
     /// <summary>
@@ -172,7 +172,7 @@ public partial class GraphAddSeriesDialog : UserControl, IScreen, ICloseableScre
     /// </summary>
     private void treeViewEntities_AfterCheck(object sender, TreeViewEventArgs e)
     {
-        if (_graphType != GraphType.Price || isNodeSynchronizationInProgress || e.Node is null)
+        if (_graphType != GraphType.PRICE || isNodeSynchronizationInProgress || e.Node is null)
             return;
         
         isNodeSynchronizationInProgress = true;
@@ -207,7 +207,7 @@ public partial class GraphAddSeriesDialog : UserControl, IScreen, ICloseableScre
     /// </summary>
     private void SynchronizeEntityCheckedState(Entity entity, bool checkedState)
     {
-        if (_graphType != GraphType.Price)
+        if (_graphType != GraphType.PRICE)
             return;
 
         foreach (TreeNode rootNode in treeViewEntities.Nodes)
@@ -230,7 +230,7 @@ public partial class GraphAddSeriesDialog : UserControl, IScreen, ICloseableScre
     /// </summary>
     private void SynchronizeNodeChildrenCheckedState(TreeNode treeNode)
     {
-        if (_graphType != GraphType.Price || treeNode.Nodes.Count == 0)
+        if (_graphType != GraphType.PRICE || treeNode.Nodes.Count == 0)
             return;
 
         bool anyUncheck = true;

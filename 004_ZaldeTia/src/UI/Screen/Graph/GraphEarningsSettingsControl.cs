@@ -24,7 +24,7 @@ public partial class GraphEarningsSettingsControl : UserControl, IGraphSettingsC
     /// </summary>
     public GraphEarningsSettingsControl(string configJson) : this()
     {
-        ArgumentNullException.ThrowIfNull(configJson);
+        if (configJson is null) throw new ArgumentNullException(nameof(configJson));
         
         _config = JObject.Parse(configJson).ToObject<EarningsGraphConfig>() ??
                   throw new ArgumentException("Argument configJson can not be parsed correctly.");

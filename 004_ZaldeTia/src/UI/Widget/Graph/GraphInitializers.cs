@@ -40,7 +40,7 @@ namespace ZaldeTia.UI.Widget.Graph
         {
             return type switch
             {
-                EntityType.ZALDETIAINSTRUMENT => EntityUtils.GetInstrument(id)?.Currency,
+                EntityType.INSTRUMENT => EntityUtils.GetInstrument(id)?.Currency,
                 EntityType.CURRENCY => EntityUtils.GetReferenceCurrency(),
                 EntityType.POSITION => GetCurrencyEntity(EntityType.PORTFOLIO, EntityUtils.GetPosition(id)?.Portfolio.Id ?? Entity.NEW_ENTITY_ID),
                 EntityType.PORTFOLIO => EntityUtils.GetPortfolio(id)?.Currency,
@@ -83,7 +83,7 @@ namespace ZaldeTia.UI.Widget.Graph
             return graphSeries.Type switch
             {
                 GraphSeriesType.LINE => new LineSeriesProvider(parameters),
-                GraphSeriesType.MARKERS => new LineWithMarkersSeriesProvider(parameters),
+                GraphSeriesType.LINE_MARKERS => new LineWithMarkersSeriesProvider(parameters),
                 _ => throw new NotImplementedException()
             };
         }
@@ -150,7 +150,7 @@ namespace ZaldeTia.UI.Widget.Graph
         {
             return type switch
             {
-                EntityType.ZALDETIAINSTRUMENT => new InstrumentValueDataSource(id, range),
+                EntityType.INSTRUMENT => new InstrumentValueDataSource(id, range),
                 EntityType.CURRENCY => new CurrencyValueDataSource(id, range),
                 _ => throw new NotImplementedException()
             };

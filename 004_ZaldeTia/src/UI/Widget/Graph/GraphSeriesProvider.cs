@@ -180,7 +180,7 @@ namespace ZaldeTia.UI.Widget.Graph
         public LineWithMarkersSeriesProvider(SeriesProviderParamaters parameters) : base(parameters)
         {
             // MARKERS series need transactions, so a null source fails here.
-            ArgumentNullException.ThrowIfNull(parameters.TransactionSource);
+            if (parameters.TransactionSource is null) throw new ArgumentNullException(nameof(parameters.TransactionSource));
             _transactionsSource = parameters.TransactionSource;
 
             // Deserialize the configuration of the series.

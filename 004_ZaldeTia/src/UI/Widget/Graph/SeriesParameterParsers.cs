@@ -12,7 +12,7 @@ internal static class SeriesParameterParsers {
         // Series types other than the two line kinds throw.
         return seriesEntity.Type switch {
             GraphSeriesType.LINE => ParseLineSeriesParameters(seriesEntity),
-            GraphSeriesType.LINE_WITH_MARKERS => ParseLineWithMarkersSeriesParameters(seriesEntity),
+            GraphSeriesType.LINE_MARKERS => ParseLineWithMarkersSeriesParameters(seriesEntity),
             _ => throw new NotImplementedException()
         };
     }
@@ -50,7 +50,7 @@ internal static class SeriesParameterParsers {
         int color = Color.FromArgb(r, g, b).ToArgb();
         // The first known color with equal ARGB wins. Otherwise a hex string is returned, e.g.
         // r=18, g=52, b=86 gives "#123456".
-        foreach (KnownColor knownColor in Enum.GetValues<KnownColor>()) {
+        foreach (KnownColor knownColor in (KnownColor[])Enum.GetValues(typeof(KnownColor))) {
             Color c = Color.FromKnownColor(knownColor);
             if (c.ToArgb() == color) return c.Name;
         }

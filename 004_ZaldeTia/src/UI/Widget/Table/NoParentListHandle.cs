@@ -1,5 +1,4 @@
 using ZaldeTia.API.Entity;
-using ZaldeTia.API.Queries;
 using ZaldeTia.Data.DataGridFiller;
 
 namespace ZaldeTia.UI.Widget.Table;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using ZaldeTia.API.Entity;
-using ZaldeTia.API.Util.Sorting;
 using ZaldeTia.Data.DataGridFiller;
 using ZaldeTia.UI.Component.MultiLevelDataGridView;
 using System.Diagnostics.CodeAnalysis;

@@ -1,6 +1,5 @@
 using ZaldeTia.API;
 using ZaldeTia.API.Entity;
-using ZaldeTia.API.Queries;
 
 namespace ZaldeTia.UI.Widget.Table;
 
@@ -12,7 +11,7 @@ internal class TableWidgetType
     /// </summary>
     public static TableWidgetType? GetTypeById(string id)
     {
-        ArgumentNullException.ThrowIfNull(id, nameof(id));
+        if (id is null) throw new ArgumentNullException(nameof(id));
         return _tableWidgetTypes.GetValueOrDefault(id);
     }
 
