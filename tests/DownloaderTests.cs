@@ -24,13 +24,6 @@ namespace Tests
 
         private static IConfig Task(string symbol) => new Config($"{{\"Symbol\":\"{symbol}\"}}");
 
-        // Assert.Throws's overloads need the System.Threading.Tasks facade, which the build does not reference.
-        private static Exception? Catch(Action call)
-        {
-            try { call(); return null; }
-            catch (Exception e) { return e; }
-        }
-
         [Fact]
         public void StockDataDailyTaskGetsOpenThenCloseAndIntradayTaskGetsTime()
         {
@@ -60,9 +53,9 @@ namespace Tests
         {
             IConfig badKey = new Config("{\"ApiKey\":\"wrong\",\"ReferenceCurrencySymbol\":\"USD\"}");
             Action stockDataCall = () => new StockDataPlugin().GetDataDownloader(badKey, EntityType.INSTRUMENT).DownloadValue(s_day, DownloadType.CLOSE, Task("AAPL"));
-            Assert.Equal("Invalid API token.", Assert.IsType<ValueSourceNotAvailableException>(Catch(stockDataCall)).Message);
+            Assert.Equal("Invalid API token.", Assert.Throws<ValueSourceNotAvailableException>(stockDataCall).Message);
             Action alphaVantageCall = () => new AlphaVantagePlugin().GetDataDownloader(badKey, EntityType.CURRENCY).DownloadValue(s_day, DownloadType.CLOSE, Task("EUR"));
-            Assert.False(Assert.IsType<ValueNotAvailableException>(Catch(alphaVantageCall)).Continue);
+            Assert.False(Assert.Throws<ValueNotAvailableException>(alphaVantageCall).Continue);
         }
 
         [Fact]

@@ -7,8 +7,7 @@ using ZaldeTia.API.Entity;
 namespace Tests
 {
     /// <summary>
-    /// The SQLite plug-in as the program joins it. Entities keep one instance per id for the whole
-    /// process, so all tests share one new database file.
+    /// The SQLite plug-in as the program joins it, on the tests' database (TestApp).
     /// </summary>
     public class SQLiteTests
     {
@@ -28,12 +27,11 @@ namespace Tests
             public PortfolioEntity Save(IDataManager dm) { _data = d; UpdateOriginal(dm, e); return e; }
         }
 
-        private static readonly Config s_config = new(Path.Combine(Path.GetTempPath(), $"zaldetia-{Guid.NewGuid():N}.sqlite"));
-        private static readonly IDataManager s_dm = Open();
+        private static readonly IDataManager s_dm = TestApp.DataManager;
 
         private static IDataManager Open()
         {
-            IDataManager dm = new SQLitePlugin().GetDataManager(s_config);
+            IDataManager dm = new SQLitePlugin().GetDataManager(new Config(TestApp.DBPath));
             dm.ParentDataManager = dm;
             return dm;
         }
@@ -42,18 +40,11 @@ namespace Tests
         private static PortfolioEntity NewPortfolio(string name, CurrencyEntity currency) =>
             new EditPortfolio(PortfolioEntity.CreateNew(), new() { Name = name, Currency = currency }).Save(s_dm);
 
-        // Record.Exception's overloads need the System.Threading.Tasks facade, which the build does not reference.
-        private static Exception? Catch(Action action)
-        {
-            try { action(); return null; }
-            catch (Exception e) { return e; }
-        }
-
         [Fact]
         public void NewDatabaseLetsTheFirstUserLogInAndRefusesAWrongPassword()
         {
             Assert.Equal("admin", s_dm.LoginUser("admin", "admin").LoginName);
-            Assert.IsType<IncorrectCredentialsException>(Catch(() => s_dm.LoginUser("admin", "wrong")));
+            Assert.Throws<IncorrectCredentialsException>(() => s_dm.LoginUser("admin", "wrong"));
         }
 
         [Fact]
@@ -76,7 +67,7 @@ namespace Tests
             CurrencyEntity czk = NewCurrency("CZK");
             NewPortfolio("Used", czk);
 
-            Assert.IsType<ForeignKeyViolationException>(Catch(() => czk.Delete(s_dm)));
+            Assert.Throws<ForeignKeyViolationException>(() => czk.Delete(s_dm));
             Assert.True(s_dm.GetCurrencyList().Contains(czk));
         }
 
@@ -86,11 +77,11 @@ namespace Tests
             CurrencyEntity gbp = NewCurrency("GBP");
             PortfolioEntity? rolledBack = null;
 
-            Assert.IsType<InvalidOperationException>(Catch(() => s_dm.ExecuteInTransaction(() =>
+            Assert.Throws<InvalidOperationException>(() => s_dm.ExecuteInTransaction(() =>
             {
                 rolledBack = NewPortfolio("RB", gbp);
                 throw new InvalidOperationException();
-            })));
+            }));
             Assert.True(rolledBack!.IsNew);
             Assert.False(s_dm.GetPortfolioList().Any(e => e.Name == "RB"));
         }
