@@ -265,7 +265,7 @@ namespace ZaldeTia
                 InstrumentId = instrument.Id,
                 DateGreaterThanOrEqualTo = beginDate,
                 HistorySourceType = HistorySource.DOWNLOAD
-            });
+            }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
         }
 
         private void ProcessCurrencyTask(DownloaderTaskEntity task, IDataDownloader downloader)
@@ -409,7 +409,7 @@ namespace ZaldeTia
                 CurrencyId = currency.Id,
                 DateGreaterThanOrEqualTo = beginDate,
                 HistorySourceType = HistorySource.DOWNLOAD
-            });
+            }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
         }
 
         /// <summary>

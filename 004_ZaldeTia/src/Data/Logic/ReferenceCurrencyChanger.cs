@@ -32,7 +32,7 @@ internal static class ReferenceCurrencyChanger
       if (oldReferenceCurrency == null || newReferenceCurrency == null || oldReferenceCurrency == newReferenceCurrency)
         return;
 
-      List<CurrencyHistoryEntity> newReferenceCurrencyHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = newReferenceCurrency.Id });
+      List<CurrencyHistoryEntity> newReferenceCurrencyHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = newReferenceCurrency.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
       List<CurrencyHistoryEntity> oldReferenceCurrencyHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = oldReferenceCurrency.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC);
       List<EditableCurrencyHistoryEntity> newReferenceCurrencyHistoryInOldCurrency = new(); // newReferenceCurrencyHistory which will be in old currency (instead of desired new currency)
       foreach (var historyRecord in newReferenceCurrencyHistory)
@@ -160,7 +160,7 @@ internal static class ReferenceCurrencyChanger
     List<EditableCurrencyHistoryEntity> newHistory = new();
     IEnumerable<CurrencyHistoryEntity>? currencyHistory = null;
     // Both reference currencies are excluded because their history is rebuilt separately.
-    Utils.ExecuteInLock(LockType.READ, () => currencyHistory = IZaldeTiaApp.Instance.DataManager.GetCurrencyHistoryList().Where(h => h.Currency != oldReferenceCurrency && h.Currency != newReferenceCurrency));
+    Utils.ExecuteInLock(LockType.READ, () => currencyHistory = IZaldeTiaApp.Instance.DataManager.GetCurrencyHistoryList(null, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.ASC).Where(h => h.Currency != oldReferenceCurrency && h.Currency != newReferenceCurrency));
 
     if (currencyHistory == null || !currencyHistory.Any()) return newHistory; // nothing to do
 
@@ -175,9 +175,10 @@ internal static class ReferenceCurrencyChanger
     i++;
     foreach (CurrencyHistoryEntity historyRecord in currencyHistory)
     {
-      // Advances until the future record is after the current date; when the reference history
-      // runs out the user is asked for a value at that date, which is appended.
-      while (futureReferenceHistory.Date <= historyRecord.Date)
+      // Advances until the future record is after the current date, or on it when it is the last
+      // one; when the reference history runs out the user is asked for a value at that date, which
+      // is appended.
+      while (futureReferenceHistory.Date < historyRecord.Date || futureReferenceHistory.Date == historyRecord.Date && i + 1 < referenceCurrencyHistory.Count)
       {
         // shifting history records by one
         pastReferenceHistory = futureReferenceHistory;

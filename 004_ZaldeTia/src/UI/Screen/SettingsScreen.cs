@@ -342,6 +342,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
         await LoadingDialog.ShowLoading(() => {
             IDataManager dataManager = IZaldeTiaApp.Instance.DataManager;
             UserEntity loggedUser = IZaldeTiaApp.Instance.LoggedUser;
+            string? newCredentials = null;
 
             try {
                 ExecuteInLock(LockType.WRITE, () => {
@@ -368,6 +369,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
                                 textBoxCredentialsOldPassword.Text,
                                 newPassword
                             );
+                            newCredentials = EncodeCredentials(loggedUser.LoginName, newPassword ?? textBoxCredentialsOldPassword.Text);
                         }
 
                         SaveReferenceCurrency(currency, dataChangedArgs);
@@ -375,6 +377,13 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
                     // The logged user is replaced only after the transaction has returned without
                     // throwing. A failed credential change leaves the current user in place.
                     IZaldeTiaApp.Instance.LoggedUser = loggedUser;
+                    // Remembered credentials follow the change, so the next login is not pre-filled
+                    // with the old ones.
+                    var config = IZaldeTiaApp.Instance.Configuration;
+                    if (newCredentials != null && config.Data.RememberCredentials) {
+                        config.Data.SavedCredentials = newCredentials;
+                        config.SaveConfig();
+                    }
                     // Passing this as sender lets App_DataChanged ignore the screen's own save.
                     EntityUtils.NotifyDataChange(this, dataChangedArgs);
                 });
