@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.TestApp;
 using ZaldeTia;
 using ZaldeTia.API;
 using ZaldeTia.API.Entity;
@@ -18,47 +19,6 @@ namespace Tests
     public class SettingsDownloadTests
     {
         private static readonly IDataManager s_dm = TestApp.DataManager;
-
-        private static readonly Control s_ui = StartUi();
-
-        /// <summary>A UI thread with a message loop for the whole run, as screens and the loading dialog need.</summary>
-        private static Control StartUi()
-        {
-            Control? invoker = null;
-            using var ready = new ManualResetEventSlim();
-            var thread = new Thread(() =>
-            {
-                invoker = new Control();
-                _ = invoker.Handle;
-                ready.Set();
-                Application.Run();
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            ready.Wait();
-            return invoker!;
-        }
-
-        private static void OnUi(Func<Task> body)
-        {
-            var done = new TaskCompletionSource<bool>();
-            s_ui.BeginInvoke(new Action(async () =>
-            {
-                try { await body(); done.SetResult(true); }
-                catch (Exception e) { done.SetException(e); }
-            }));
-            done.Task.GetAwaiter().GetResult();
-        }
-
-        private static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                await Task.Delay(50);
-            Assert.True(condition());
-        }
-
-        private static T F<T>(object screen, string field) =>
-            (T)screen.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(screen)!;
 
         private static void EnsureReferenceCurrency()
         {

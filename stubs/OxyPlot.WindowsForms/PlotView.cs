@@ -16,6 +16,7 @@ namespace OxyPlot.WindowsForms
         private IController _defaultController;
         private Rectangle _zoomRectangle;
         private TrackerHitResult _tracker;
+        private bool _mouseInside;
 
         public PlotView()
         {
@@ -158,12 +159,20 @@ namespace OxyPlot.WindowsForms
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
+            // Mono also reports moving onto and back from a child (a tracker label shown under the
+            // pointer); only the real entry and exit reach the controller, as under Windows.
+            if (_mouseInside)
+                return;
+            _mouseInside = true;
             ActualController.HandleMouseEnter(this, new OxyMouseEventArgs { Position = CursorPosition(), ModifierKeys = Modifiers() });
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
+            if (ClientRectangle.Contains(PointToClient(Cursor.Position)))
+                return;
+            _mouseInside = false;
             ActualController.HandleMouseLeave(this, new OxyMouseEventArgs { Position = CursorPosition(), ModifierKeys = Modifiers() });
         }
 

@@ -406,7 +406,7 @@ namespace ZaldeTia.UI.Screen
             }
         }
 
-        public void CloseScreen() => BaseForm!.SwitchScreen(_previousScreen);
+        public void CloseScreen() => BaseForm!.SwitchScreen(_previousScreen, true, false);
 
         private void buttonPreview_Click(object sender, EventArgs e)
         {
@@ -424,7 +424,7 @@ namespace ZaldeTia.UI.Screen
         private async void buttonSaveOpen_Click(object sender, EventArgs e)
         {
             if (await SaveAsync())
-                BaseForm!.SwitchScreen(new GraphViewScreen(_displayedEntity!, _previousScreen));
+                BaseForm!.SwitchScreen(new GraphViewScreen(_displayedEntity!, _previousScreen), true, false);
         }
 
         private async void buttonSaveClose_Click(object sender, EventArgs e)
@@ -487,7 +487,7 @@ namespace ZaldeTia.UI.Screen
             _typeSettings = GetTypeSettingsControl(_selectedType.Value);
             await _typeSettings.LoadDataAsync();
             var control = _typeSettings.UserControl;
-            control.Dock = DockStyle.Fill;
+            control.Dock = DockStyle.Top;
             groupBoxTypeConfig.Controls.Add(control);
             UpdateControlsStates();
         }
@@ -572,6 +572,7 @@ namespace ZaldeTia.UI.Screen
                 ScreenUtils.ShowErrorMessageBox("An error occurred while loading the metadata: " + exception.Message);
             }
 
+            _dataGridFiller.Sorter.RestoreSorting(sortStatus);
             multiLevelDataGridViewSeries.RefreshData();
         }
 
@@ -748,27 +749,36 @@ namespace ZaldeTia.UI.Screen
                 return;
             }
 
-            // Rows from storage are replaced by editable copies held in _modifiedSeries, so the
-            // new order is saved. Unlike delete, the filler rows are not updated here.
+            // Rows from storage are replaced by editable copies held in _modifiedSeries, as in
+            // delete, so the new order is saved and shown.
             var editableSelectedSeries = selectedSeries as EditableGraphSeriesEntity;
             if (editableSelectedSeries == null)
             {
                 editableSelectedSeries = selectedSeries.AsEditable();
+                _dataGridFiller.Update(editableSelectedSeries);
                 _modifiedSeries.Add(editableSelectedSeries);
             }
             var editableOtherSeries = otherSeries as EditableGraphSeriesEntity;
             if (editableOtherSeries == null)
             {
                 editableOtherSeries = otherSeries.AsEditable();
+                _dataGridFiller.Update(editableOtherSeries);
                 _modifiedSeries.Add(editableOtherSeries);
             }
-            // Numbers are read from the original entities, which keep their values, so the two
-            // Numbers are exchanged and sorting then moves the rows.
+            // The selected Number is kept first, since an editable row is its own original, so the
+            // two Numbers are exchanged and sorting then moves the rows.
+            int selectedNumber = selectedSeries.Number;
             editableSelectedSeries.SetNumber(otherSeries.Number);
-            editableOtherSeries.SetNumber(selectedSeries.Number);
+            editableOtherSeries.SetNumber(selectedNumber);
 
             var selectionSnapshot = multiLevelDataGridViewSeries.MakeSelectionSnapshot();
             _dataGridFiller.Sorter.Sort();
+            // Update cleared the descriptions of replaced rows.
+            await LoadingDialog.ShowLoading(() =>
+            {
+                _dataGridFiller.RefreshSeriesDescriptionAsync(selectedIndex).Wait();
+                _dataGridFiller.RefreshSeriesDescriptionAsync(otherIndex).Wait();
+            }, "Loading the series description");
             await multiLevelDataGridViewSeries.RefreshDataAsync(selectionSnapshot);
         }
 

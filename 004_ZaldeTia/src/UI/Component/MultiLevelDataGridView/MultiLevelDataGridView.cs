@@ -493,6 +493,14 @@ namespace ZaldeTia.UI.Component.MultiLevelDataGridView
                 // row is ignored inside ToggleSubGridInternal.
                 await ToggleSubGridInternal(e.RowIndex);
             }
+            else if (e.Button == MouseButtons.Right && Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono never raises RowContextMenuStripNeeded, so the row's menu is asked for and
+                // shown here.
+                var args = new DataGridViewRowContextMenuStripNeededEventArgs(e.RowIndex);
+                dataGridView_RowContextMenuStripNeeded(dataGridView, args);
+                args.ContextMenuStrip?.Show(Cursor.Position);
+            }
         }
 
         private void dataGridView_CellDoubleClick(object sender, DataGridViewCellEventArgs e)

@@ -192,7 +192,7 @@ namespace ZaldeTia.UI.Widget.Graph
                 DateLowerThanOrEqualTo = to
             };
 
-            var history = dataManager.GetInstrumentHistoryList(historyFilter);
+            var history = dataManager.GetInstrumentHistoryList(historyFilter, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
 
             foreach (InstrumentHistoryEntity historyEntity in history)
             {
@@ -234,7 +234,7 @@ namespace ZaldeTia.UI.Widget.Graph
                 DateLowerThanOrEqualTo = to
             };
 
-            var history = dataManager.GetCurrencyHistoryList(historyFilter);
+            var history = dataManager.GetCurrencyHistoryList(historyFilter, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
 
             foreach (CurrencyHistoryEntity historyEntity in history)
             {
@@ -274,7 +274,7 @@ namespace ZaldeTia.UI.Widget.Graph
                 DateLowerThanOrEqualTo = to
             };
 
-            List<TransactionEntity> transactions = IZaldeTiaApp.Instance.DataManager.GetTransactionList(filter);
+            List<TransactionEntity> transactions = IZaldeTiaApp.Instance.DataManager.GetTransactionList(filter, TransactionEntity.OrderBy.DATE, EntityOrder.ASC);
 
             foreach (TransactionEntity transaction in transactions)
             {

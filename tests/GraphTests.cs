@@ -1,0 +1,142 @@
+using System.Reflection;
+using OxyPlot;
+using OxyPlot.Axes;
+using OxyPlot.Series;
+using Xunit;
+using static Tests.TestApp;
+using ZaldeTia;
+using ZaldeTia.API;
+using ZaldeTia.API.Entity;
+using ZaldeTia.Data.DataGridFiller;
+using ZaldeTia.Data.EditableEntity;
+using ZaldeTia.UI;
+using ZaldeTia.UI.Component.MultiLevelDataGridView;
+using ZaldeTia.UI.Screen;
+using ZaldeTia.UI.Widget;
+using ZaldeTia.UI.Widget.Graph;
+using EntityUtils = ZaldeTia.Data.EntityUtils;
+
+namespace Tests
+{
+    /// <summary>
+    /// Graph jobs (J19, J24, J32-J35): quick graphs from the row actions, the view's range buttons,
+    /// the editor's reorder and save, and the graph delete cascade, on one UI thread with a message loop.
+    /// </summary>
+    public class GraphTests
+    {
+        private static readonly IDataManager s_dm = TestApp.DataManager;
+
+        private static DateTime Day(int days) => DateTime.Today.AddDays(days).AddHours(12);
+
+        private static string Unique(string name) => $"{name}{Guid.NewGuid():N}".Substring(0, 12);
+
+        private static (CurrencyEntity, InstrumentEntity) NewInstrument(params (int day, decimal price)[] history)
+        {
+            var currency = CurrencyEntity.CreateNew().AsEditable().SetName(Unique("C")).SetShortName(Unique("C")).SetValue(1);
+            currency.Save(s_dm);
+            var market = MarketEntity.CreateNew().AsEditable().SetName(Unique("M")).SetTimeZone(TimeZoneInfo.Local);
+            market.Save(s_dm);
+            var instrument = InstrumentEntity.CreateNew().AsEditable().SetName(Unique("I")).SetShortName(Unique("I")).SetMarket(market.BaseEntity).SetCurrency(currency.BaseEntity);
+            instrument.Save(s_dm);
+            foreach (var (day, price) in history)
+                InstrumentHistoryEntity.CreateNew().AsEditable().SetInstrument(instrument.BaseEntity).SetDate(Day(day)).SetValue(price).SetSourceType(HistorySource.MANUAL).Save(s_dm);
+            return (currency.BaseEntity, instrument.BaseEntity);
+        }
+
+        /// <summary>Runs a row action and returns the points of each series of the graph view it opens.</summary>
+        private static List<DataPoint>[] ShowQuickGraph<T>(RowContextMenuAction<T> action, T item, string? rangeButton = null)
+        {
+            List<DataPoint>[] points = null!;
+            OnUi(async () =>
+            {
+                action.Execute(item!);
+                var view = (GraphViewScreen)WindowManager.Instance.Forms.Last().CurrentScreen!;
+                var widget = F<GraphWidget>(view, "_graphWidget");
+                await Until(() => F<Control>(widget, "flowLayoutPanelRangeControls").Enabled);
+                if (rangeButton != null)
+                {
+                    F<Button>(widget, rangeButton).PerformClick();
+                    await Task.Delay(200);
+                    await Until(() => F<Control>(widget, "flowLayoutPanelRangeControls").Enabled);
+                }
+                points = F<List<IGraphSeriesProvider>>(widget, "_seriesProviders")
+                    .Select(p => ((LineSeries)p.Series.Single()).ItemsSource.Cast<IDataPointProvider>().Select(d => d.GetDataPoint()).ToList()).ToArray();
+            });
+            return points;
+        }
+
+        private static GraphEntity NewGraph(CurrencyEntity currency, params (EntityType type, EntityId id)[] series)
+        {
+            var graph = GraphEntity.CreateNew().AsEditable().SetName(Unique("G")).SetType(GraphType.PRICE).SetInterval(GraphInterval.DAY).SetRangeLength(30)
+                .SetConfigJson(Newtonsoft.Json.Linq.JObject.FromObject(new PriceGraphConfig { CurrencyId = (long)currency.Id }).ToString());
+            graph.Save(s_dm);
+            int number = 1;
+            foreach (var (type, id) in series)
+                GraphSeriesEntity.CreateNew().AsEditable().SetGraph(graph.BaseEntity).SetEntityType(type).SetEntityId(id).SetNumber(number++).Save(s_dm);
+            return graph.BaseEntity;
+        }
+
+        private static List<GraphSeriesEntity> Series(GraphEntity graph) =>
+            s_dm.GetGraphSeriesList(new GraphSeriesEntity.Filters { GraphId = graph.Id }, GraphSeriesEntity.OrderBy.NUMBER, EntityOrder.ASC, -1);
+
+        [Fact]
+        public void J19_PositionEarningsGraphAppliesTransactionsInDateOrder()
+        {
+            var (currency, instrument) = NewInstrument((-25, 100m), (-15, 120m));
+            var portfolio = PortfolioEntity.CreateNew().AsEditable().SetName(Unique("P")).SetNote("").SetCurrency(currency);
+            portfolio.Save(s_dm);
+            var position = PositionEntity.CreateNew().AsEditable().SetPortfolio(portfolio.BaseEntity).SetInstrument(instrument).SetAmount(15);
+            position.Save(s_dm);
+            foreach (var (day, amount, price) in new[] { (-20, 10m, 100m), (-10, 5m, 110m) })
+                TransactionEntity.CreateNew().AsEditable().SetPosition(position.BaseEntity).SetDate(Day(day)).SetAmount(amount).SetPrice(price).SetPriceInPortfolio(price).SetNote("").Save(s_dm);
+
+            var points = ShowQuickGraph(ContextMenuActionUtils.ShowEarningsGraphPositionAction, position.BaseEntity)[0];
+
+            // Twelve days back only the first purchase counts: 10 x 120 - 10 x 100.
+            Assert.Equal(200, points.Single(p => p.X == DateTimeAxis.ToDouble(Day(-12).Date)).Y);
+        }
+
+        [Fact]
+        public void J24_J34_InstrumentPriceGraphAndItsWeekRange()
+        {
+            var (_, instrument) = NewInstrument((-20, 100m), (-10, 105m), (-2, 110m));
+
+            Assert.Equal(new double[] { 100, 105, 110 }, ShowQuickGraph(ContextMenuActionUtils.ShowGraphInstrumentAction, instrument)[0].Select(p => p.Y));
+            Assert.Equal(new double[] { 110 }, ShowQuickGraph(ContextMenuActionUtils.ShowGraphInstrumentAction, instrument, "button1W")[0].Select(p => p.Y));
+        }
+
+        [Fact]
+        public void J32_J33_EditorMovesStoredSeriesUpAndSavesWithoutAskingAgain()
+        {
+            var (currency, instrument) = NewInstrument();
+            var graph = NewGraph(currency, (EntityType.INSTRUMENT, instrument.Id), (EntityType.CURRENCY, currency.Id));
+            OnUi(async () =>
+            {
+                var form = new FormBase(Rectangle.Empty, false);
+                form.Show();
+                var editor = new GraphEditorScreen(graph);
+                form.SwitchScreen(editor);
+                await Until(() => F<Button>(editor, "buttonSaveClose").Enabled && F<object>(editor, "_typeSettings") != null);
+                await Task.Delay(300);
+                F<MultiLevelDataGridView>(editor, "multiLevelDataGridViewSeries").SelectedIndices = new[] { 1 };
+                F<Button>(editor, "buttonUp").PerformClick();
+                await Task.Delay(300);
+                Assert.Equal(EntityType.CURRENCY, F<GraphSeriesDataGridFiller>(editor, "_dataGridFiller").GetSourceEntity(0)!.EntityType);
+                F<Button>(editor, "buttonSaveClose").PerformClick();
+                await Until(() => form.CurrentScreen == null);
+                form.CloseForm();
+            });
+            Assert.Equal(new[] { EntityType.CURRENCY, EntityType.INSTRUMENT }, Series(graph).Select(s => s.EntityType).ToArray());
+        }
+
+        [Fact]
+        public void J35_DeleteGraphRemovesItsSeries()
+        {
+            var (currency, _) = NewInstrument();
+            var graph = NewGraph(currency, (EntityType.CURRENCY, currency.Id));
+            OnUi(() => EntityUtils.DeleteGraphAsync(graph, new DataChangedEventArgs()));
+            Assert.Empty(s_dm.GetGraphList(new GraphEntity.Filters { Id = graph.Id }));
+            Assert.Empty(Series(graph));
+        }
+    }
+}
