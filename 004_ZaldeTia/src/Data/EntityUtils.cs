@@ -330,6 +330,9 @@ namespace ZaldeTia.Data
                 // Delete position
                 position.Delete(dataManager);
                 dataChangedArgs.AddChangedEntity(position, DataChangeType.REMOVAL);
+                // The instrument's price may have come from one of the deleted transactions.
+                if (UpdateInstrumentPrice(position.Instrument.Id) is InstrumentEntity instrument)
+                    dataChangedArgs.AddChangedEntity(instrument, DataChangeType.MODIFICATION);
             }, $"Deleting position for instrument {position.Instrument.Name}");
         }
 

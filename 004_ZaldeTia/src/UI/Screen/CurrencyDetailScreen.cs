@@ -373,7 +373,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
                 && (dateTimePickerOpenTime.Value != currencyEntity.OpenTime
                     || dateTimePickerCloseTime.Value != currencyEntity.CloseTime
                     || currencyEntity.HolidayGroup?.Id != (newHolidayGroupId != Entity.NEW_ENTITY_ID ? (long?)newHolidayGroupId : null)
-                    || Utils.DaysSelectorSelectedEquals(currencyEntity.WorkingDays!.Value, i => horizontalCheckedListBoxWorkingDays.GetItemChecked(i))));
+                    || !Utils.DaysSelectorSelectedEquals(currencyEntity.WorkingDays!.Value, i => horizontalCheckedListBoxWorkingDays.GetItemChecked(i))));
     }
 
     private bool IsHistoryDataChanged()
@@ -564,7 +564,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
 
     public void CloseScreen()
     {
-        BaseForm.SwitchScreen(_previousScreen);
+        BaseForm.SwitchScreen(_previousScreen, true, false);
     }
 
     #endregion

@@ -220,7 +220,7 @@ namespace ZaldeTia.UI.Screen
             this.tableLayoutPanelHistoryEdit.Controls.Add(this.buttonClonePrevious, 5, 1);
             this.tableLayoutPanelHistoryEdit.Controls.Add(this.labelHolidayDate, 1, 0);
             this.tableLayoutPanelHistoryEdit.Controls.Add(this.labelHolidayName, 0, 0);
-            this.tableLayoutPanelHistoryEdit.Controls.Add(this.dateTimePickerHolidayDate, 0, 1);
+            this.tableLayoutPanelHistoryEdit.Controls.Add(this.dateTimePickerHolidayDate, 1, 1);
             this.tableLayoutPanelHistoryEdit.Controls.Add(this.textBoxHolidayName, 0, 1);
             this.tableLayoutPanelHistoryEdit.Controls.Add(this.buttonHolidayAdd, 2, 1);
             this.tableLayoutPanelHistoryEdit.Controls.Add(this.buttonHolidayUpdate, 3, 1);

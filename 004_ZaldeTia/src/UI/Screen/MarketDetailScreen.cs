@@ -44,6 +44,8 @@ namespace ZaldeTia.UI.Screen
             foreach (DayOfWeek day in Utils.DaysOfWeek)
                 checkedListBoxWorkingDays.Items.Add(day);
             comboBoxTimeZone.Items.AddRange(TimeZoneInfo.GetSystemTimeZones().ToArray());
+            // Mono leaves Etc/* zones such as Etc/UTC out of the list; a new market starts in the local one.
+            if (!comboBoxTimeZone.Items.Contains(TimeZoneInfo.Local)) comboBoxTimeZone.Items.Add(TimeZoneInfo.Local);
 
             _displayedEntity = null;
             _holidays = null;

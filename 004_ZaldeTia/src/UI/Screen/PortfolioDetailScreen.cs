@@ -1022,6 +1022,9 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
             await AddTransactionUnsafeAsync(position, transaction);
             await RemoveTransactionUnsafeAsync(originalPosition, _selectedTransaction);
             await RecalculateDataGridFillerPositionAsync(_positionFiller.IndexOf(position));
+            // The old position, unless the move emptied it, lost a transaction too.
+            var originalIndex = _positionFiller.IndexOf(originalPosition);
+            if (originalIndex != -1) await RecalculateDataGridFillerPositionAsync(originalIndex);
         }
 
         _updatePriceOnInstrumentSelection = false;
