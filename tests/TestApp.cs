@@ -1,8 +1,10 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using ZaldeTia;
 using Xunit;
 using ZaldeTia.API;
+using ZaldeTia.UI.Dialog;
 
 namespace Tests
 {
@@ -38,7 +40,15 @@ namespace Tests
         {
             Control? invoker = null;
             using var ready = new ManualResetEventSlim();
-            var thread = new Thread(() => { invoker = new Control(); _ = invoker.Handle; ready.Set(); Application.Run(); }) { IsBackground = true };
+            var thread = new Thread(() =>
+            {
+                invoker = new Control();
+                _ = invoker.Handle;
+                // The loading dialog's window lives on the thread that first touches the class.
+                RuntimeHelpers.RunClassConstructor(typeof(LoadingDialog).TypeHandle);
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();

@@ -5,7 +5,7 @@ namespace ZaldeTia.Data.DataGridFiller
     /// <summary>
     /// Table of all saved graphs, sorted by name at first.
     /// </summary>
-    internal class GraphDataGridFiller : IEditableDataGridFiller<GraphEntity>
+    internal class GraphDataGridFiller : IEditableDataGridFiller<GraphEntity>, ISortableDataGridFiller
     {
 
         private static readonly IReadOnlyList<SortableColumn<GraphEntity>> s_columns;

@@ -7,7 +7,7 @@ namespace ZaldeTia.Data.DataGridFiller;
 /// DataGridFiller for holiday entities.
 /// </summary>
 internal class HolidayDataGridFiller :
-    IRangeEditableDataGridFiller<HolidayEntity>
+    IRangeEditableDataGridFiller<HolidayEntity>, ISortableDataGridFiller
 {
     // ---------------------------------------- Static ----------------------------------------
 

@@ -6,7 +6,7 @@ namespace ZaldeTia.Data.DataGridFiller;
 /// <summary>
 /// DataGridFiller for holiday group entities.
 /// </summary>
-internal class HolidayGroupDataGridFiller : IEditableDataGridFiller<HolidayGroupEntity>
+internal class HolidayGroupDataGridFiller : IEditableDataGridFiller<HolidayGroupEntity>, ISortableDataGridFiller
 {
     // ---------------------------------------- Static ----------------------------------------
 

@@ -6,7 +6,7 @@ namespace ZaldeTia.Data.DataGridFiller;
 /// <summary>
 /// DataGridFiller for instrument entities.
 /// </summary>
-internal class InstrumentDataGridFiller : IEditableDataGridFiller<InstrumentEntity>
+internal class InstrumentDataGridFiller : IEditableDataGridFiller<InstrumentEntity>, ISortableDataGridFiller
 {
     // ---------------------------------------- Static ----------------------------------------
 

@@ -8,7 +8,7 @@ namespace ZaldeTia.Data.DataGridFiller
     /// <summary>
     /// Grid source for all stock markets, sorted by name ascending by default.
     /// </summary>
-    internal class MarketDataGridFiller : IEditableDataGridFiller<MarketEntity>
+    internal class MarketDataGridFiller : IEditableDataGridFiller<MarketEntity>, ISortableDataGridFiller
     {
         private static readonly SortableColumn<MarketEntity> COLUMN_NAME = new()
         {

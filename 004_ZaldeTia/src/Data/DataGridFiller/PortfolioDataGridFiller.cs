@@ -6,7 +6,7 @@ using ZaldeTia.UI.Dialog;
 namespace ZaldeTia.Data.DataGridFiller;
 
 internal class PortfolioDataGridFiller : IRangeEditableDataGridFiller<PortfolioEntity>,
-    IBrowsableDataGridFiller<PortfolioEntity>
+    IBrowsableDataGridFiller<PortfolioEntity>, ISortableDataGridFiller
 {
     /// <summary>
     /// Reference dates in the same order as Earnings[1..3] and Performance[1..3], which feed the

@@ -7,7 +7,7 @@ using ZaldeTia.UI.Dialog;
 
 namespace ZaldeTia.Data.DataGridFiller;
 
-internal class PositionDataGridFiller : IRangeEditableDataGridFiller<PositionEntity>
+internal class PositionDataGridFiller : IRangeEditableDataGridFiller<PositionEntity>, ISortableDataGridFiller
 {
     /// <summary>
     /// Anchors for the daily, weekly and monthly figures, fixed once at type load. Today at

@@ -141,6 +141,7 @@ public class HolidayGroupListScreen : UserControl, IScreen {
 	private async Task UpdateData(DataChangedEventArgs e) {
 		var selectionSnapshot = multiLevelDataGridViewHolidayGroup.MakeSelectionSnapshot();
 
+		var addedGroups = e.GetChangedEntities<HolidayGroupEntity>(DataChangeType.ADDITION).ToList();
 		ScreenUtils.UpdateDataGridFillerAfterDataChange(_dataGridFiller, e);
 		// Each group's holiday list is a separate sub-filler, so the change is applied to every
 		// one that returns a filler, and that group's holiday count is refreshed after it.
@@ -148,7 +149,10 @@ public class HolidayGroupListScreen : UserControl, IScreen {
 			var filler = await _dataGridFiller.GetSubDataGridFillerAsync(index);
 			if (filler == null) continue;
 
-			ScreenUtils.UpdateDataGridFillerAfterDataChange(filler, e);
+			// Only the group's own holidays; a group added by this change has just loaded them.
+			var group = _dataGridFiller.GetSourceEntity(index)!;
+			if (!addedGroups.Contains(group))
+				ScreenUtils.UpdateDataGridFillerAfterDataChange(filler, e, h => h.Group.Id == group.Id);
 			await _dataGridFiller.RefreshHolidaysCountAsync(index);
 		}
 

@@ -54,6 +54,8 @@ namespace ZaldeTia.UI.Component.Widget
 
             this.Dock = DockStyle.Fill;
             buttonOptions.Cursor = Cursors.Arrow;
+            // Mono draws no text in the 20 px button at the 9 pt default font, so ☰ gets 8 pt.
+            buttonOptions.Font = new Font(Font.FontFamily, 8F);
 
             _owner = null!;
             Widget = null!;
