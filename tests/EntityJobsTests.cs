@@ -56,8 +56,6 @@ namespace Tests
             return form;
         }
 
-        private static string Unique(string name) => $"{name}{Guid.NewGuid():N}".Substring(0, 12);
-
         private static CurrencyEntity NewCurrency(params (DateTime date, decimal value)[] history)
         {
             // As the currency screen saves it: the value is the newest rate, or 1.

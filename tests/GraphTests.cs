@@ -28,8 +28,6 @@ namespace Tests
 
         private static DateTime Day(int days) => DateTime.Today.AddDays(days).AddHours(12);
 
-        private static string Unique(string name) => $"{name}{Guid.NewGuid():N}".Substring(0, 12);
-
         private static (CurrencyEntity, InstrumentEntity) NewInstrument(params (int day, decimal price)[] history)
         {
             var currency = CurrencyEntity.CreateNew().AsEditable().SetName(Unique("C")).SetShortName(Unique("C")).SetValue(1);

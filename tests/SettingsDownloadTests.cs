@@ -26,8 +26,6 @@ namespace Tests
                 SettingEntity.CreateNew().AsEditable().SetKey(SettingEntity.CURRENCY_REFERENCE_ID).SetValue(NewCurrency().Id.ToString()).Save(s_dm);
         }
 
-        private static string Unique(string name) => $"{name}{Guid.NewGuid():N}".Substring(0, 12);
-
         private static CurrencyEntity NewCurrency(params (DateTime date, decimal value)[] history)
         {
             var currency = CurrencyEntity.CreateNew().AsEditable().SetName(Unique("C")).SetShortName(Unique("C"));

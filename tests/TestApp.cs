@@ -74,6 +74,9 @@ namespace Tests
             Assert.True(condition());
         }
 
+        /// <summary>A name no other test uses.</summary>
+        public static string Unique(string name) => $"{name}{Guid.NewGuid():N}".Substring(0, 12);
+
         /// <summary>A private field of a screen, e.g. one of its controls.</summary>
         public static T F<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(o)!;
     }
