@@ -44,8 +44,8 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 	}
 
 	/// <summary>
-	/// The cache lookup converts the requested time into the source zone. After a fresh download
-	/// the raw time is used.
+	/// The requested time is converted into the source zone, for the cache lookup and after a
+	/// fresh download alike.
 	/// </summary>
 	private decimal DownloadCurrencyTimeValue(DateTime dateTime, AlphaVantageTaskConfig taskConfig)
 	{
@@ -78,7 +78,7 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 
 		// If the value is missing this throws; the returned bool is ignored because a filled cache
 		// either returns a value or throws.
-		TryGetValueFromDataCache(dataCache, dateTime, DownloadType.TIME, out var value);
+		TryGetValueFromDataCache(dataCache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone), DownloadType.TIME, out var value);
 		return value;
 	}
 
@@ -108,7 +108,7 @@ class CurrencyDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVantag
 		if (dataCache.Count == 0)
 			throw new ValueSourceNotAvailableException("Could not retrieve any values from the API.");
 
-		TryGetValueFromDataCache(dataCache, dateTime.Date, downloadType, out var value);
+		TryGetValueFromDataCache(dataCache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone).Date, downloadType, out var value);
 		return value;
 	}
 
