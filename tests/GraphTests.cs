@@ -63,10 +63,13 @@ namespace Tests
             return points;
         }
 
-        private static GraphEntity NewGraph(CurrencyEntity currency, params (EntityType type, EntityId id)[] series)
+        private static GraphEntity NewGraph(CurrencyEntity currency, params (EntityType type, EntityId id)[] series) =>
+            NewGraph(GraphType.PRICE, new PriceGraphConfig { CurrencyId = (long)currency.Id }, series);
+
+        private static GraphEntity NewGraph(GraphType graphType, object config, params (EntityType type, EntityId id)[] series)
         {
-            var graph = GraphEntity.CreateNew().AsEditable().SetName(Unique("G")).SetType(GraphType.PRICE).SetInterval(GraphInterval.DAY).SetRangeLength(30)
-                .SetConfigJson(Newtonsoft.Json.Linq.JObject.FromObject(new PriceGraphConfig { CurrencyId = (long)currency.Id }).ToString());
+            var graph = GraphEntity.CreateNew().AsEditable().SetName(Unique("G")).SetType(graphType).SetInterval(GraphInterval.DAY).SetRangeLength(30)
+                .SetConfigJson(Newtonsoft.Json.Linq.JObject.FromObject(config).ToString());
             graph.Save(s_dm);
             int number = 1;
             foreach (var (type, id) in series)
@@ -77,18 +80,24 @@ namespace Tests
         private static List<GraphSeriesEntity> Series(GraphEntity graph) =>
             s_dm.GetGraphSeriesList(new GraphSeriesEntity.Filters { GraphId = graph.Id }, GraphSeriesEntity.OrderBy.NUMBER, EntityOrder.ASC, -1);
 
+        private static PositionEntity NewPosition(CurrencyEntity currency, InstrumentEntity instrument, params (int day, decimal amount, decimal price)[] transactions)
+        {
+            var portfolio = PortfolioEntity.CreateNew().AsEditable().SetName(Unique("P")).SetNote("").SetCurrency(currency);
+            portfolio.Save(s_dm);
+            var position = PositionEntity.CreateNew().AsEditable().SetPortfolio(portfolio.BaseEntity).SetInstrument(instrument).SetAmount(transactions.Sum(t => t.amount));
+            position.Save(s_dm);
+            foreach (var (day, amount, price) in transactions)
+                TransactionEntity.CreateNew().AsEditable().SetPosition(position.BaseEntity).SetDate(Day(day)).SetAmount(amount).SetPrice(price).SetPriceInPortfolio(price).SetNote("").Save(s_dm);
+            return position.BaseEntity;
+        }
+
         [Fact]
         public void J19_PositionEarningsGraphAppliesTransactionsInDateOrder()
         {
             var (currency, instrument) = NewInstrument((-25, 100m), (-15, 120m));
-            var portfolio = PortfolioEntity.CreateNew().AsEditable().SetName(Unique("P")).SetNote("").SetCurrency(currency);
-            portfolio.Save(s_dm);
-            var position = PositionEntity.CreateNew().AsEditable().SetPortfolio(portfolio.BaseEntity).SetInstrument(instrument).SetAmount(15);
-            position.Save(s_dm);
-            foreach (var (day, amount, price) in new[] { (-20, 10m, 100m), (-10, 5m, 110m) })
-                TransactionEntity.CreateNew().AsEditable().SetPosition(position.BaseEntity).SetDate(Day(day)).SetAmount(amount).SetPrice(price).SetPriceInPortfolio(price).SetNote("").Save(s_dm);
+            var position = NewPosition(currency, instrument, (-20, 10m, 100m), (-10, 5m, 110m));
 
-            var points = ShowQuickGraph(ContextMenuActionUtils.ShowEarningsGraphPositionAction, position.BaseEntity)[0];
+            var points = ShowQuickGraph(ContextMenuActionUtils.ShowEarningsGraphPositionAction, position)[0];
 
             // Twelve days back only the first purchase counts: 10 x 120 - 10 x 100.
             Assert.Equal(200, points.Single(p => p.X == DateTimeAxis.ToDouble(Day(-12).Date)).Y);
@@ -101,6 +110,41 @@ namespace Tests
 
             Assert.Equal(new double[] { 100, 105, 110 }, ShowQuickGraph(ContextMenuActionUtils.ShowGraphInstrumentAction, instrument)[0].Select(p => p.Y));
             Assert.Equal(new double[] { 110 }, ShowQuickGraph(ContextMenuActionUtils.ShowGraphInstrumentAction, instrument, "button1W")[0].Select(p => p.Y));
+        }
+
+        /// <summary>
+        /// A saved per-interval earnings graph, refreshed after a price change, equals the same graph
+        /// opened afresh.
+        /// </summary>
+        [Fact]
+        public void J34_PerIntervalEarningsRefreshedAfterAPriceChangeEqualAFreshGraph()
+        {
+            var (currency, instrument) = NewInstrument((-6, 100m), (-4, 104m), (-2, 110m));
+            var portfolio = NewPosition(currency, instrument, (-6, 10m, 100m)).Portfolio;
+            var graph = NewGraph(GraphType.EARNINGS, new EarningsGraphConfig { CurrencyId = (long)currency.Id, IntervalDiff = true }, (EntityType.PORTFOLIO, portfolio.Id));
+            OnUi(async () =>
+            {
+                async Task<GraphWidget> Open()
+                {
+                    var widget = (GraphWidget)WidgetTypes.GRAPH.CreateWidget(Newtonsoft.Json.Linq.JObject.FromObject(new { GraphId = (long)graph.Id }).ToString());
+                    new Form { Controls = { widget } }.Show();
+                    await widget.LoadDataAsync();
+                    return widget;
+                }
+                List<double> Values(GraphWidget widget) => F<List<IGraphSeriesProvider>>(widget, "_seriesProviders").Single().Series.OfType<LineSeries>().First()
+                    .ItemsSource.Cast<IDataPointProvider>().Select(d => d.GetDataPoint().Y).ToList();
+
+                var shown = await Open();
+                var before = Values(shown);
+                var newest = s_dm.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrument.Id }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1)[0];
+                newest.AsEditable().SetValue(115m).Save(s_dm);
+                EntityUtils.NotifyDataChange(s_dm, newest, DataChangeType.MODIFICATION);
+                await Until(() => !Values(shown).SequenceEqual(before));
+                var fresh = await Open();
+                Assert.Equal(Values(fresh), Values(shown));
+                shown.FindForm()!.Close();
+                fresh.FindForm()!.Close();
+            });
         }
 
         [Fact]

@@ -44,10 +44,9 @@ public class IntervalValueSource : IGraphValueSource {
         return _valueSource.IsUpdateDataNeeded(e);
     }
 
-    // Reloads the data in the base value source.
+    // Reloads the data in the base value source; the caller's LoadData then computes the
+    // differences once.
     public void ReloadData() {
         _valueSource.ReloadData();
-        // Differences are recomputed after the base source has reloaded its points.
-        LoadData();
     }
 }
