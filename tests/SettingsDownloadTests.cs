@@ -1,3 +1,4 @@
+using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Tests.TestApp;
@@ -66,6 +67,50 @@ namespace Tests
             Assert.Equal(new[] { 1.5m, 1.5m }, History(other).Select(h => h.Value));
             Assert.Equal(1m, Assert.Single(History(reference)).Value);
             Assert.False(task.Enabled);
+        }
+
+        /// <summary>
+        /// The Settings screen sets a first reference currency and, reopened in the same run, changes
+        /// it: the change reads every stored rate, not only the one that the first set saved.
+        /// </summary>
+        [Fact]
+        public void J36_FirstReferenceSetThenChangedInOneRunRebasesTheStoredRates()
+        {
+            DateTime d1 = new(2002, 1, 1), d2 = new(2002, 1, 2);
+            var other = NewCurrency((d1, 3m), (d2, 6m));
+            var rates = s_dm.GetCurrencyHistoryList().Select(h => h.Date).Where(d => d != d1 && d != d2).Distinct().Select(d => (d, 1m));
+            var first = NewCurrency();
+            var reference = NewCurrency(rates.Append((d1, 2m)).Append((d2, 4m)).ToArray());
+            // As a start on a database without a reference currency: its setting is gone and nothing is cached.
+            using (var connection = new SqliteConnection($"Data Source={DBPath}"))
+            {
+                connection.Open();
+                using var command = connection.CreateCommand();
+                command.CommandText = "DELETE FROM settings WHERE key = $key";
+                command.Parameters.AddWithValue("$key", SettingEntity.CURRENCY_REFERENCE_ID);
+                command.ExecuteNonQuery();
+            }
+            F<System.Collections.IDictionary>(s_dm, "_entities").Clear();
+
+            OnUi(async () =>
+            {
+                foreach (var currency in new[] { first, reference })
+                {
+                    var screen = new SettingsScreen { BaseForm = new FormBase() };
+                    await screen.LoadDataAsync();
+                    F<ComboBox>(screen, "comboBoxReferenceCurrency").SelectedItem = currency;
+                    bool saved = false;
+                    async Task Save() => saved = await (Task<bool>)typeof(SettingsScreen).GetMethod("SaveAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(screen, null)!;
+                    if (currency == first)
+                        await Save();
+                    else
+                        await ShellTests.Answer(DialogResult.Yes, Save);
+                    Assert.True(saved);
+                }
+            });
+
+            Assert.Equal(reference, ZaldeTia.Data.EntityUtils.GetReferenceCurrency());
+            Assert.Equal(new[] { 1.5m, 1.5m }, History(other).Select(h => h.Value));
         }
 
         /// <summary>

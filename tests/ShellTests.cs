@@ -40,7 +40,7 @@ namespace Tests
         /// <summary>
         /// Runs the action, answers the message box it shows and returns the box's text.
         /// </summary>
-        private static async Task<string> Answer(DialogResult answer, Func<Task> action)
+        internal static async Task<string> Answer(DialogResult answer, Func<Task> action)
         {
             string? text = null;
             using var timer = new System.Windows.Forms.Timer { Interval = 50 };

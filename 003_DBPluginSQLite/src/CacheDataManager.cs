@@ -850,8 +850,9 @@ namespace DBPlugin.SQLite
                 var result = saveAction(entity, newData);
                 // Keyed by the id the child store returns, so a newly inserted entity is found
                 // under its assigned id. The entity object itself is what gets cached, not a copy
-                // of newData.
-                cache[result] = entity;
+                // of newData. A type not loaded yet stays empty, so its next read loads every row.
+                if (cache.Count > 0)
+                    cache[result] = entity;
                 // The log entry holds the same entity instance that was cached, and is only
                 // written while a transaction is running.
                 transactionLog?.Log(new CacheTransactionLogItem(this, entity, result, insert? TransactionLogOperation.Add : TransactionLogOperation.Modify));
