@@ -358,8 +358,18 @@ namespace Tests
                 Find<NumericUpDown>(dialog).Value = 12;
                 await Click(dialog, "Save");
                 await Until(() => form.IsDisposed);
+                // The grid narrows to the saved width at once, as the dashboard screen applies it.
+                var holder = new WidgetsHolder { Dock = DockStyle.Fill };
+                var host = new Form { ClientSize = new Size(600, 300) };
+                host.Controls.Add(holder);
+                host.Show();
+                holder.ChangeColumnCount(50);
+                holder.ChangeColumnCount(TestApp.DataManager.GetDashboardList().Single(d => d.Name == name).Width);
+                var grid = F<TableLayoutPanel>(holder, "tableLayoutPanel");
+                grid.PerformLayout();
+                Assert.InRange(grid.GetColumnWidths()[0] * 12, grid.ClientSize.Width - 12, grid.ClientSize.Width);
+                await Gone(host);
             });
-            Assert.Equal(12, TestApp.DataManager.GetDashboardList().Single(d => d.Name == name).Width);
         }
 
         [Fact]

@@ -264,12 +264,14 @@ public partial class WidgetsHolder : UserControl
         // Enable full height only when one column is set.
         tableLayoutPanel.Dock = count == 1 ? DockStyle.Fill : DockStyle.Top;
 
-        // Add columns if needed.
-        // Not needed to remove, ColumnCount takes care of that.
+        // Add columns if needed, and remove the extra ones: Mono's TableLayoutPanel shares the
+        // width among all percentage styles, not only the first ColumnCount of them.
         for (int i = tableLayoutPanel.ColumnStyles.Count; i < count; i++)
         {
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(_columnStyle.SizeType, _columnStyle.Width));
         }
+        while (tableLayoutPanel.ColumnStyles.Count > count)
+            tableLayoutPanel.ColumnStyles.RemoveAt(count);
         tableLayoutPanel.ColumnCount = count;
 
         // Update header if switched from one column.
