@@ -45,6 +45,10 @@ namespace Tests
             return task.BaseEntity;
         }
 
+        /// <summary>The Settings screen's Save, without closing the screen.</summary>
+        private static Task<bool> SaveSettings(SettingsScreen screen) =>
+            (Task<bool>)typeof(SettingsScreen).GetMethod("SaveAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(screen, null)!;
+
         private static List<CurrencyHistoryEntity> History(CurrencyEntity currency) =>
             s_dm.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters { CurrencyId = currency.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.ASC);
 
@@ -100,7 +104,7 @@ namespace Tests
                     await screen.LoadDataAsync();
                     F<ComboBox>(screen, "comboBoxReferenceCurrency").SelectedItem = currency;
                     bool saved = false;
-                    async Task Save() => saved = await (Task<bool>)typeof(SettingsScreen).GetMethod("SaveAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(screen, null)!;
+                    async Task Save() => saved = await SaveSettings(screen);
                     if (currency == first)
                         await Save();
                     else
@@ -132,7 +136,7 @@ namespace Tests
                     F<MaskedTextBox>(screen, "maskedTextBoxDailyInterval").Text = "00, 12:00";
                     F<TextBox>(screen, "textBoxCredentialsOldPassword").Text = "admin";
                     F<TextBox>(screen, "textBoxCredentialsNewPassword").Text = F<TextBox>(screen, "textBoxCredentialsNewPasswordAgain").Text = "secret";
-                    Assert.True(await (Task<bool>)typeof(SettingsScreen).GetMethod("SaveAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(screen, null)!);
+                    Assert.True(await SaveSettings(screen));
                 });
                 Assert.Equal(TimeSpan.FromHours(7), s_dm.GetSetting(SettingEntity.CURRENCY_DEFAULT_OPEN)!.GetValue<DateTime>().TimeOfDay);
                 Assert.Equal(TimeSpan.FromHours(12), s_dm.GetSetting(SettingEntity.DOWNLOAD_TASK_DEFAULT_DAILY_INTERVAL)!.GetValue<TimeSpan>());

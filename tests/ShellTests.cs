@@ -370,6 +370,7 @@ namespace Tests
                 Assert.InRange(grid.GetColumnWidths()[0] * 12, grid.ClientSize.Width - 12, grid.ClientSize.Width);
                 await Gone(host);
             });
+            Assert.Equal(12, TestApp.DataManager.GetDashboardList().Single(d => d.Name == name).Width);
         }
 
         [Fact]
