@@ -352,17 +352,27 @@ internal class StockDataDownloader : IDataDownloader
         var response = CommonUtils.DownloadJson(s_httpClient, url);
         CheckErrors(response);
 
-        // Replaces the list as a whole; an exception inside the loop leaves a partial list
-        // assigned, so the download is not retried.
-        s_exchanges = new List<Exchange>();
+        // Replaces the list as a whole once every entry is read; entries whose time zone cannot be
+        // resolved on this system are skipped.
+        var exchanges = new List<Exchange>();
         foreach (JToken data in response["data"]!)
         {
-            s_exchanges.Add(new Exchange
+            TimeZoneInfo timeZone;
+            try
+            {
+                timeZone = TimeZoneInfo.FindSystemTimeZoneById(data.Value<string>("timezone_name")!);
+            }
+            catch (Exception e) when (e is TimeZoneNotFoundException or InvalidTimeZoneException)
+            {
+                continue;
+            }
+            exchanges.Add(new Exchange
             {
                 Name = data.Value<string>("exchange")!,
-                TimeZone = TimeZoneInfo.FindSystemTimeZoneById(data.Value<string>("timezone_name")!),
+                TimeZone = timeZone,
             });
         }
+        s_exchanges = exchanges;
     }
 
     /// <summary>
