@@ -77,8 +77,8 @@ class InstrumentDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVant
 		if (dataCache.Count == 0)
 			throw new ValueSourceNotAvailableException("Could not retrieve any values from the API.");
 
-		// Looks up the untransformed time; if the value is missing this throws.
-		TryGetValueFromDataCache(dataCache, dateTime, DownloadType.TimeIntraday, out var value);
+		// Looks up the time converted to the source zone; if the value is missing this throws.
+		TryGetValueFromDataCache(dataCache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone), DownloadType.TimeIntraday, out var value);
 		return value;
 	}
 
@@ -111,7 +111,7 @@ class InstrumentDataDownloader(IPlugin plugin, IConfig globalConfig) : AlphaVant
 			throw new ValueSourceNotAvailableException("Could not retrieve any values from the API.");
 
 		// A day absent from a filled cache throws instead of returning 0.
-		TryGetValueFromDataCache(dataCache, dateTime.Date, downloadType, out var value);
+		TryGetValueFromDataCache(dataCache, CommonUtils.ConvertToTimeZone(dateTime, _lastTimeZone!).Date, downloadType, out var value);
 		return value;
 	}
 
