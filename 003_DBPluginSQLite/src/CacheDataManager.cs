@@ -31,7 +31,7 @@ namespace DBPlugin.SQLite
         private readonly Dictionary<Type, Dictionary<EntityId, Entity>> _entities = new ();
         /// <summary>
         /// Guards the cache and the transaction log for writes, transactions, login and disposal;
-        /// list reads do not take this lock.
+        /// list reads take it only to load and copy the cache.
         /// </summary>
         private readonly object _lock = new ();
         /// <summary>
@@ -217,10 +217,13 @@ namespace DBPlugin.SQLite
         private void AddToCache<T>(IEnumerable<T> entities)
             where T : Entity
         {
-            var entitiesFromCache = GetEntitiesFromCache(typeof(T));
-            foreach(var entity in entities)
+            lock (_lock)
             {
-                entitiesFromCache[entity.Id] = entity;
+                var entitiesFromCache = GetEntitiesFromCache(typeof(T));
+                foreach(var entity in entities)
+                {
+                    entitiesFromCache[entity.Id] = entity;
+                }
             }
         }
 
@@ -235,6 +238,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.DESC, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             // With no filters, the whole cached set for this type is the starting point.
             IEnumerable<CurrencyHistoryEntity> result = entities.Values.Cast<CurrencyHistoryEntity>();
             if (filters is not null)
@@ -281,6 +286,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetCurrencyList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<CurrencyEntity> result = entities.Values.Cast<CurrencyEntity>();
             if (filters is not null)
             {
@@ -311,6 +318,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetDashboardList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<DashboardEntity> result = entities.Values.Cast<DashboardEntity>();
             if (filters is not null)
             {
@@ -338,6 +347,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetDownloaderTaskList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<DownloaderTaskEntity> result = entities.Values.Cast<DownloaderTaskEntity>();
 
             if (filters is not null)
@@ -373,6 +384,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetGraphList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<GraphEntity> result = entities.Values.Cast<GraphEntity>();
             if (filters is not null)
             {
@@ -400,6 +413,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetGraphSeriesList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<GraphSeriesEntity> result = entities.Values.Cast<GraphSeriesEntity>();
             if (filters is not null)
             {
@@ -432,6 +447,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetHolidayGroupList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<HolidayGroupEntity> result = entities.Values.Cast<HolidayGroupEntity>();
             if (filters is not null)
             {
@@ -461,6 +478,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.DATE, EntityOrder.ASC, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<HolidayEntity> result = entities.Values.Cast<HolidayEntity>();
             if (filters is not null)
             {
@@ -490,6 +509,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.DESC, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<InstrumentHistoryEntity> result = entities.Values.Cast<InstrumentHistoryEntity>();
             if (filters is not null)
             {
@@ -528,6 +549,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetInstrumentList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<InstrumentEntity> result = entities.Values.Cast<InstrumentEntity>();
             if (filters is not null)
             {
@@ -559,6 +582,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetMarketList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<MarketEntity> result = entities.Values.Cast<MarketEntity>();
             if (filters is not null)
             {
@@ -588,6 +613,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetPortfolioList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<PortfolioEntity> result = entities.Values.Cast<PortfolioEntity>();
             if (filters is not null)
             {
@@ -617,6 +644,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetPositionList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<PositionEntity> result = entities.Values.Cast<PositionEntity>();
             if (filters is not null)
             {
@@ -659,6 +688,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetTransactionList(null, 0, EntityOrder.DESC, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<TransactionEntity> result = entities.Values.Cast<TransactionEntity>();
             if (filters is not null)
             {
@@ -692,6 +723,8 @@ namespace DBPlugin.SQLite
                 var temp = _childDataManager.GetWidgetList(null, 0, 0, -1);
                 AddToCache(temp);
             }
+            lock (_lock)
+                entities = new Dictionary<EntityId, Entity>(entities);
             IEnumerable<WidgetEntity> result = entities.Values.Cast<WidgetEntity>();
             if (filters is not null)
             {
@@ -806,16 +839,19 @@ namespace DBPlugin.SQLite
         {
             // Creates and registers an empty dictionary on first access, so callers always get a
             // live, mutable dictionary for the type.
-            if (_entities.ContainsKey(type))
-                return _entities[type];
+            lock (_lock)
+            {
+                if (_entities.ContainsKey(type))
+                    return _entities[type];
             
-            var result = new Dictionary<EntityId, Entity>();
-            _entities.Add(type, result);
-            return result;
+                var result = new Dictionary<EntityId, Entity>();
+                _entities.Add(type, result);
+                return result;
+            }
         }
         /// <summary>
         /// Applies only the filter fields shared by every entity type. A set Id returns a zero- or
-        /// one-element list. Otherwise the live cache values are returned, and the list methods
+        /// one-element list. Otherwise the values of the given dictionary are returned, and the list methods
         /// narrow them further.
         /// </summary>
         private static IEnumerable<Entity> FilterEntities(Entity.Filters filters, Dictionary<EntityId, Entity> entities)
