@@ -71,8 +71,8 @@ namespace ZaldeTia
                 _dataManager = IZaldeTiaApp.Instance.DataManager;
                 _logger = IZaldeTiaApp.Instance.Logger;
                 _thread = new Thread(Run);
-                _thread.Start();
                 _running = true;
+                _thread.Start();
             }
         }
 
@@ -94,13 +94,15 @@ namespace ZaldeTia
 
         public bool IsRunning => _thread?.IsAlive ?? false;
 
+        private bool IsCurrentWorker => _running && _thread == Thread.CurrentThread;
+
         /// <summary>
         /// Each pass picks the enabled task with the oldest last run, so tasks take turns.
         /// </summary>
         private void Run()
         {
             OnStatusChanged("Running");
-            while (_running)
+            while (IsCurrentWorker)
             {
                 OnStatusChanged("Checking...");
                 DownloaderTaskEntity task;
@@ -428,7 +430,7 @@ namespace ZaldeTia
             {
                 foreach (var record in data.History)
                 {
-                    if (!_running)
+                    if (!IsCurrentWorker)
                     {
                         // task is canceled
                         break;
@@ -479,7 +481,7 @@ namespace ZaldeTia
             where T : Entity, IHistoryEntity
         {
             var taskConfig = new DownloaderTaskConfig(data.Task);
-            while (_running && date < upToDate)
+            while (IsCurrentWorker && date < upToDate)
             {
                 // Five-minute values more than five days old are not requested; their slots are
                 // passed over.
@@ -734,7 +736,7 @@ namespace ZaldeTia
         private void BumpTaskLastRunTime(DownloaderTaskEntity task)
         {
             // A stopped worker leaves the last run unchanged so the task is retried first.
-            if (!_running) return;
+            if (!IsCurrentWorker) return;
             var lastRunDateTime = DateTime.Now;
             // bump LastRunDateTime to some varying value so all jobs do not run at the same time
             lastRunDateTime = lastRunDateTime.AddSeconds(-lastRunDateTime.Second).AddSeconds(_random.Next(60));
