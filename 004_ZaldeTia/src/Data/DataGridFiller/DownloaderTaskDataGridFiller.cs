@@ -125,9 +125,10 @@ namespace ZaldeTia.Data.DataGridFiller
 
         public async Task LoadAsync()
         {
-            // Rows are appended without clearing, so calling this again adds duplicate rows.
+            // Existing rows are cleared first, so calling this again reloads the table.
             await LoadingDialog.ShowLoading(() => Utils.ExecuteInLock(LockType.READ, () =>
             {
+                this._entities.Clear();
                 this._entities.AddRange(IZaldeTiaApp.Instance.DataManager.GetDownloaderTaskList(new DownloaderTaskEntity.Filters() { EntityId = (EntityId)this._entityId, EntityType = this._entityType }));
             }), "Loading download tasks");
             this._sorter.Sort();
