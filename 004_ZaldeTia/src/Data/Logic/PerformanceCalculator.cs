@@ -111,6 +111,9 @@ public static class PerformanceCalculator
 
     var oldestTransactionDate = transactions.Min(value => value.Date);
     var allPeriods = (date - oldestTransactionDate).TotalDays;
+    // With no time between each transaction and its end date there is nothing to compound.
+    if (transactions.All(t => positionMaxDateTime.GetValueOrDefault(t.Position.Id, date) <= t.Date))
+      return 0;
 
     double offset = CalculatePerformanceOffset(multiplier, target, transactions, date, positionMaxDateTime, portfolio);
     // Starting step is one per-day unit of the span, capped at 1; for a 200-day span it starts at
