@@ -52,9 +52,9 @@ namespace ZaldeTia
 
         private void Log(LogLevel logLevel, string message, Exception? exception = null)
         {
-            // Only levels strictly above the configured one are written; with ERROR as threshold,
-            // ERROR messages themselves are skipped, as the comparison is on enum order.
-            if (_logLevel.CompareTo(logLevel) >= 0)
+            // Only levels at or above the configured one are written; with ERROR as threshold,
+            // only ERROR messages are written, as the comparison is on enum order.
+            if (_logLevel.CompareTo(logLevel) > 0)
             {
                 return;
             }
