@@ -619,6 +619,10 @@ namespace ZaldeTia.UI.Component.MultiLevelDataGridView
             //setup item source for nested data grid
             var subfiller = await _dataGridFiller.GetSubDataGridFillerAsync(RowIndexToDataRowIndex(index));
 
+            // The nested view may have been closed or destroyed while the sub-filler was loading.
+            if (!_subGrids.Contains(nestedView))
+                return null;
+
             // A null sub-filler undoes every step of the setup in reverse order.
             if (subfiller == null)
             {
@@ -672,7 +676,7 @@ namespace ZaldeTia.UI.Component.MultiLevelDataGridView
         private int DataRowIndexToRowIndex(int dataIndex)
         {
             int realIndex = dataIndex;
-            foreach (var grid in _subGrids)
+            foreach (var grid in _subGrids.OrderBy(g => g._parentRow.Index))
             {
                 var index = grid._parentRow.Index;
                 if (index <= realIndex)
