@@ -467,7 +467,7 @@ public partial class WidgetsHolder : UserControl
         LeaveWidgetCreateMode();
 
         // Check that the size are correct.
-        if (width < 0 || height < 0)
+        if (width < 1 || height < 1)
         {
             MessageBox.Show("The size of the widget can not be negative.", "Can not create widget",
                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
