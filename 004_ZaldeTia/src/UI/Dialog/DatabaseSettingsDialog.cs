@@ -94,6 +94,7 @@ namespace ZaldeTia.UI.Dialog
                     DialogResult res = MessageBox.Show("Any unsaved changes to database settings will be lost. Do you want to proceed?", "Unsaved changes", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (res != DialogResult.Yes)
                     {
+                        comboBoxDatabaseType.SelectedItem = _databasePlugins.GetValueOrDefault(_selectedPluginID);
                         return;
                     }
                 }
