@@ -113,6 +113,14 @@ namespace ZaldeTia.UI.Dialog
 
             }, "");
 
+            if (exception != null)
+            {
+                ScreenUtils.ShowErrorMessageBox("An error occured while loading data: " + exception.Message);
+                CloseScreen();
+
+                return;
+            }
+
             // The items are plugins, so the combo box shows their Name property.
             comboBoxSource.DisplayMember = "Name";
             // Only downloader plugins that can also import instruments are listed. Each item is
