@@ -28,6 +28,7 @@ namespace ZaldeTia.UI.Dialog
         private static bool s_running = false;
 
         private static Dictionary<Form, Control> s_focusedControlCache = new();
+        private static readonly HashSet<Control> s_disabledControls = new();
         static LoadingDialog()
         {
             InitializeLoadingDialog();
@@ -51,7 +52,7 @@ namespace ZaldeTia.UI.Dialog
                     s_loadingForm.SwitchScreen(s_loadingDialog, disposePrevious: true);
                 }
 
-                if (s_thread is null)
+                if (s_thread is null || !s_thread.IsAlive)
                 {
                     s_thread = new Thread(DoLoading);
                     s_running = true;
@@ -259,7 +260,18 @@ namespace ZaldeTia.UI.Dialog
             foreach (Control control in parentControl.Controls)
             {
                 // Disables only direct children, so the form itself still moves and repaints.
-                control.Enabled = enable;
+                if (!enable)
+                {
+                    if (control.Enabled)
+                    {
+                        control.Enabled = false;
+                        s_disabledControls.Add(control);
+                    }
+                }
+                else if (s_disabledControls.Remove(control))
+                {
+                    control.Enabled = true;
+                }
             }
         }
 
