@@ -311,12 +311,12 @@ public partial class DashboardScreen : UserControl, IScreen
 
     protected override void Dispose(bool disposing)
     {
-        if (disposing && (components != null))
+        if (disposing)
         {
             IZaldeTiaApp.Instance.DataChanged -= App_DataChanged;
-            BaseForm.PreviewKeyUp -= BaseForm_PreviewKeyUp;
+            if (BaseForm != null) BaseForm.PreviewKeyUp -= BaseForm_PreviewKeyUp;
             _dataUpdateQueue.Dispose();
-            components.Dispose();
+            components?.Dispose();
         }
         base.Dispose(disposing);
     }
