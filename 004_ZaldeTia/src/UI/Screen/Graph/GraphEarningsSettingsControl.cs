@@ -70,7 +70,8 @@ public partial class GraphEarningsSettingsControl : UserControl, IGraphSettingsC
     public bool IsDataChanged()
     {
         return (_config.CurrencyId != (long)Entity.NEW_ENTITY_ID &&
-                (long)((CurrencyEntity)comboBoxCurrency.SelectedItem).Id != _config.CurrencyId) ||
+                (comboBoxCurrency.SelectedItem is not CurrencyEntity currency ||
+                 (long)currency.Id != _config.CurrencyId)) ||
                (_config.IntervalDiff != checkBoxIntervalDiff.Checked);
     }
     
