@@ -338,6 +338,15 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
 
         DataChangedEventArgs dataChangedArgs = new();
 
+        var settingsToSave = _settingsForSave.Select(p => {
+            SettingEntity setting = _settings.GetValueOrDefault(p.Key) ?? CreateSettingsEntity(p.Key);
+            return (setting, value: p.Value(setting));
+        }).ToList();
+        bool credentialsChanged = IsCredentialsSettingsChanged();
+        var newLogin = textBoxCredentialsNewLogin.Text;
+        var newPasswordText = textBoxCredentialsNewPassword.Text;
+        var oldPassword = textBoxCredentialsOldPassword.Text;
+
         Exception exception = null!;
         await LoadingDialog.ShowLoading(() => {
             IDataManager dataManager = IZaldeTiaApp.Instance.DataManager;
@@ -347,18 +356,16 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
             try {
                 ExecuteInLock(LockType.WRITE, () => {
                     dataManager.ExecuteInTransaction(() => {
-                        // The getters read the controls when they are called. The holiday getter
-                        // goes through GetSelectedHolidayGroup, which marshals to the UI thread
+                        // The control values were read on the UI thread before this callback,
                         // because this callback may run off it.
-                        foreach (var (key, getter) in _settingsForSave) {
-                            SettingEntity setting = _settings.GetValueOrDefault(key) ?? CreateSettingsEntity(key);
-                            setting.AsEditable().SetValue(getter(setting)).Save(dataManager);
+                        foreach (var (setting, value) in settingsToSave) {
+                            setting.AsEditable().SetValue(value).Save(dataManager);
                             dataChangedArgs.AddChangedEntity(setting, DataChangeType.MODIFICATION);
                         }
 
-                        if (IsCredentialsSettingsChanged()) {
-                            var login = textBoxCredentialsNewLogin.Text;
-                            var newPassword = textBoxCredentialsNewPassword.Text;
+                        if (credentialsChanged) {
+                            var login = newLogin;
+                            var newPassword = newPasswordText;
                             // A blank login or new password is passed as null to
                             // ChangeCredentials.
                             if (string.IsNullOrWhiteSpace(login)) login = null;
@@ -366,10 +373,10 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
                             loggedUser = dataManager.ChangeCredentials(
                                 IZaldeTiaApp.Instance.LoggedUser,
                                 login,
-                                textBoxCredentialsOldPassword.Text,
+                                oldPassword,
                                 newPassword
                             );
-                            newCredentials = EncodeCredentials(loggedUser.LoginName, newPassword ?? textBoxCredentialsOldPassword.Text);
+                            newCredentials = EncodeCredentials(loggedUser.LoginName, newPassword ?? oldPassword);
                         }
 
                         SaveReferenceCurrency(currency, dataChangedArgs);
