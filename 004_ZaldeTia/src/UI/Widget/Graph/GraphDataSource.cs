@@ -54,6 +54,7 @@ namespace ZaldeTia.UI.Widget.Graph
                 //                                     Range----------------------Range
 
                 List<GraphDataPair<T>> newData = LoadData(range.Start, oldRange.Start);
+                newData.RemoveAll(p => p.DateTime >= oldRange.Start);
                 // Inserting at the front keeps the list sorted only because the fetched points end
                 // at the old start.
                 _dataPairs.InsertRange(0, newData);
@@ -64,6 +65,7 @@ namespace ZaldeTia.UI.Widget.Graph
                 //                     Range----------------------Range
 
                 List<GraphDataPair<T>> newData = LoadData(oldRange.End, range.End);
+                newData.RemoveAll(p => p.DateTime <= oldRange.End);
                 // A new range lying wholly after the old one also lands here, and the gap from the
                 // old end is fetched too.
                 _dataPairs.AddRange(newData);
