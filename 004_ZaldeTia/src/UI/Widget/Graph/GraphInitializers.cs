@@ -258,31 +258,31 @@ namespace ZaldeTia.UI.Widget.Graph
                 // Entity no longer exists; its series is left out.
                 if (entityCurrency == null) continue;
 
+                // First check if performance can be calculated in given graph interval.
+                // It is not possible when interval is more fine than transaction timestamps.
+                GraphInterval pointInterval = _graphEntity.Interval.GetInMinutes() <= GraphInterval.DAY.GetInMinutes() 
+                    ? GraphInterval.DAY : _graphEntity.Interval;
+
                 // For performance all historical daily values need to be included.
                 GraphDataSource<TransactionEntity> allTransactionsSource = GetTransactionEntityDataSource(
                     series.EntityType, series.EntityId, new GraphRange(DateTime.MinValue, null));
 
                 // Switch on whether to display values for intervals or total for point.
                 IGraphValueSource valueSource = new PerformanceValueSource(
-                        allTransactionsSource, series.EntityType, entityCurrency, range, _graphEntity.Interval);
-                // Unlike the earnings graph, the value source gets the graph interval, while the
-                // provider below gets pointInterval, which may be widened to a day.
+                        allTransactionsSource, series.EntityType, entityCurrency, range, pointInterval);
+                // As in the earnings graph, the value source and the provider below both get
+                // pointInterval, which may be widened to a day.
                 if (config.IntervalDiff) valueSource = new IntervalValueSource(valueSource);
 
                 // Get short name of the entity and create the series provider.
                 var name = EntityUtils.GetEntityShortName(series.EntityType, series.EntityId);
 
-                // First check if performance can be calculated in given graph interval.
-                // It is not possible when interval is more fine than transaction timestamps.
-                GraphInterval pointInterval = _graphEntity.Interval.GetInMinutes() <= GraphInterval.DAY.GetInMinutes() 
-                    ? GraphInterval.DAY : _graphEntity.Interval;
-
                 // Load the transactions shown within the graph range.
                 var shownTransactionSource = GetTransactionEntityDataSource(
                     series.EntityType, series.EntityId, range);
 
-                // For intervals below a day, points are grouped by day in the provider but the
-                // value source still uses the finer interval.
+                // For intervals below a day, points are grouped by day in both the provider and the
+                // value source.
                 result.Add(GetSeriesProvider(series, pointInterval, valueSource, 
                     shownTransactionSource, name,
                     config.IntervalDiff || pointInterval != _graphEntity.Interval));
