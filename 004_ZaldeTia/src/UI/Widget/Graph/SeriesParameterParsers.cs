@@ -48,11 +48,11 @@ internal static class SeriesParameterParsers {
         // FromArgb with three components fixes alpha at 255, so only opaque known colors can
         // match.
         int color = Color.FromArgb(r, g, b).ToArgb();
-        // The first known color with equal ARGB wins. Otherwise a hex string is returned, e.g.
+        // The first non-system known color with equal ARGB wins. Otherwise a hex string is returned, e.g.
         // r=18, g=52, b=86 gives "#123456".
         foreach (KnownColor knownColor in (KnownColor[])Enum.GetValues(typeof(KnownColor))) {
             Color c = Color.FromKnownColor(knownColor);
-            if (c.ToArgb() == color) return c.Name;
+            if (!c.IsSystemColor && c.ToArgb() == color) return c.Name;
         }
         return $"#{r:X2}{g:X2}{b:X2}";
     }
