@@ -374,6 +374,7 @@ namespace ZaldeTia.UI.Widget
             // reload already covers them.
             if (e.GetChangedEntities<GraphEntity>().Any(g => g == _graphEntity) || e.GetChangedEntities<GraphSeriesEntity>().Any(gs => gs.Graph == _graphEntity))
             {
+                _graphLines = null;
                 await LoadDataAsync();
                 _dataUpdateQueue.Clear();
                 return;
