@@ -46,6 +46,11 @@ public partial class GraphWidgetSettingsControl : UserControl, IWidgetSettingsCo
             }
         });
         
+        if (exception != null)
+        {
+            ScreenUtils.ShowErrorMessageBox("An error occurred while loading the data: " + exception.Message);
+            return;
+        }
         comboBoxGraph.DataSource = graphs;
         // FindIndex gives -1 when the saved graph no longer exists. That clears the selection, so
         // ValidateData rejects saving until a graph is picked.
