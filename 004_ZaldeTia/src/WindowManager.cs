@@ -58,9 +58,13 @@ public class WindowManager : ApplicationContext
 
         // ShowDialog blocks until the dialog closes and is owned by the active window, or by none
         // if no window has been activated yet.
-        var result = form.ShowDialog(ActiveForm?.Form);
+        var owner = ActiveForm;
+        var result = form.ShowDialog(owner?.Form);
         
         _forms.Remove(form);
+        form.Activated -= FormActivatedEvent;
+        if (ReferenceEquals(ActiveForm, form))
+            ActiveForm = owner;
         form.Dispose();
 
         return result;
