@@ -178,6 +178,15 @@ namespace Tests
                 var positions = (await filler.GetSubDataGridFillerAsync(row))!;
                 // Turning point: (1000 - 330) / 7 USD.
                 Assert.Equal(95.71m, decimal.Parse(positions.GetCellValue(0, 8).Split(' ')[0]));
+
+                // Bought and sold at one time: nothing compounds, so 0 %, not the search's extreme value.
+                var once = await NewPortfolio(NewCurrency(), (aapl, s_d1, 10, 100), (aapl, s_d1, -10, 110));
+                await filler.LoadAsync();
+                row = filler.IndexOf(once);
+                positions = (await filler.GetSubDataGridFillerAsync(row))!;
+                await Until(() => filler.GetCellValue(row, 4) != "-%" && positions.GetCellValue(0, 6) != "-%");
+                Assert.Equal(0m, decimal.Parse(filler.GetCellValue(row, 4).TrimEnd('%')));
+                Assert.Equal(0m, decimal.Parse(positions.GetCellValue(0, 6).TrimEnd('%')));
             });
         }
 

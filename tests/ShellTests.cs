@@ -207,6 +207,7 @@ namespace Tests
         {
             var a = NewGroup(Unique("A sort"));
             var b = NewGroup(Unique("B sort"));
+            var c = NewGroup(Unique("C sort"));
             NewHoliday(a, 1);
             OnUi(async () =>
             {
@@ -223,7 +224,11 @@ namespace Tests
                 view.Columns[0].Width = 123;
                 Assert.Equal(123, TestApp.App.Configuration.Data.Tables["holiday-group-list"].ColumnWidths[0]);
 
-                var holidays = (MultiLevelDataGridView)await grid.ToggleSubGridAsync(RowOf(view, a.Name));
+                // Grids opened on a lower row and then on a higher one still leave the row below both its own.
+                int item = RowOf(view, a.Name);
+                await grid.ToggleSubGridAsync(item - 1);
+                await grid.ToggleSubGridAsync(RowOf(view, c.Name));
+                var holidays = (MultiLevelDataGridView)await grid.ToggleSubGridAsync(item);
                 Assert.Equal(1, holidays.DataGridFiller.RowCount);
                 await Gone(form);
             });
@@ -255,6 +260,15 @@ namespace Tests
                 Assert.Equal("1", Cell(view, RowOf(view, old.Name), 1));
                 await Gone(form);
             });
+        }
+
+        [Fact]
+        public void StartUpLoggerWritesErrorsToTheApplicationLog()
+        {
+            string message = Unique("logged");
+            TestApp.App.Logger.Error(message);
+            using var log = new StreamReader(new FileStream(Path.Combine(AppContext.BaseDirectory, "application.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            Assert.Contains(message, log.ReadToEnd());
         }
 
         [Fact]
@@ -303,20 +317,22 @@ namespace Tests
                 int count = Widgets().Count, cell = holder.Width / holder.ColumnCount, row = Widgets().Max(w => w.Rectangle.Bottom) + 1;
                 var from = new Point(cell * 2 + 2, cell * row + 2);
                 var to = new Point(cell * 4 + 2, cell * (row + 1) + 2);
-                async Task Drag()
+                async Task Drag(Point end)
                 {
                     holder.EnterWidgetCreateMode();
                     Mouse(holder, "Down", from);
-                    Mouse(holder, "Move", to);
-                    Mouse(holder, "Up", to);
+                    Mouse(holder, "Move", end);
+                    Mouse(holder, "Up", end);
                     await Task.Yield();
                 }
-                await Drag();
+                // Ending one cell left of the start gives no width: refused like a negative one.
+                Assert.Equal("The size of the widget can not be negative.", await Answer(DialogResult.OK, () => Drag(new Point(from.X - cell, from.Y))));
+                await Drag(to);
                 await Until(() => Widgets().Count == count + 1);
                 var added = Widgets().Single(w => w.Rectangle.Y == row);
                 Assert.Equal(new Rectangle(2, row, 3, 2), added.Rectangle);
 
-                Assert.Equal("Widgets can not overlap.", await Answer(DialogResult.OK, Drag));
+                Assert.Equal("Widgets can not overlap.", await Answer(DialogResult.OK, () => Drag(to)));
                 var place = All(screen).OfType<WidgetPlace>().Single(p => p.Rectangle == added.Rectangle);
                 await Answer(DialogResult.OK, async () => holder.WidgetActions.First(a => a.Title == "Remove").Action(place.Widget));
                 await Until(() => Widgets().Count == count);
@@ -419,6 +435,12 @@ namespace Tests
                 double start = plot.Model.Axes[0].AbsoluteMinimum;
                 await Click(widget.UserControl, "1D");
                 await Until(() => plot.Model.Axes[0].AbsoluteMinimum > start + 20);
+                // A series added to the graph elsewhere shows at once.
+                var added = GraphSeriesEntity.CreateNew().AsEditable().SetGraph(graph.BaseEntity).SetNumber(1).SetType(GraphSeriesType.LINE)
+                    .SetEntityType(EntityType.INSTRUMENT).SetEntityId(instrument.Id).SetConfigJson("{}");
+                added.Save(TestApp.DataManager);
+                ZaldeTia.Data.EntityUtils.NotifyDataChange(this, added.BaseEntity, DataChangeType.ADDITION);
+                await Until(() => plot.Model.Series.Count == 2);
                 await Gone(form);
             });
         }
