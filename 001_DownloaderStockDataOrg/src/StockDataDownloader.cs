@@ -313,7 +313,7 @@ internal class StockDataDownloader : IDataDownloader
         }
 
         // Value not found - might be too early
-        // If MostRecentDateTime is greater, set emitUploadError to true to prevent infinite recursion in ZaldeTia
+        // If MostRecentDateTime is greater, set shouldContinue to true to prevent infinite recursion in ZaldeTia
         throw new ValueNotAvailableException($"Value for date {dateTime} and symbol {cache.Symbol} is not available.", (cache.MostRecentDateTime > dateTime));
     }
 
@@ -447,8 +447,6 @@ internal class StockDataDownloader : IDataDownloader
 
         // Throws if "data" is missing or not an array.
         var searchResultData = (JArray)response["data"]!;
-        var searchResults = searchResultData.ToObject<SearchResult[]>()!;
-
-        return searchResults;
+        return searchResultData.ToObject<SearchResult[]>()!;
     }
 }

@@ -77,8 +77,8 @@ namespace Downloader.AlphaVantage
             // Counts whole 5-minute intervals back from now. At 75 or more, about 6¼ hours back,
             // the full series is requested. For example, 7 hours ago gives 420 / 5 = 84, so
             // "full".
-            var minDiff = (DateTime.Now - dateTime).TotalMinutes / 5;
-            string outputsize = (minDiff >= 75) ? "full" : "compact";
+            var fiveMinuteIntervals = (DateTime.Now - dateTime).TotalMinutes / 5;
+            string outputsize = (fiveMinuteIntervals >= 75) ? "full" : "compact";
             var parsedJson = CommonUtils.DownloadJson(s_httpClient,
                 $"{s_urlInstrumentIntraday}" +
                 $"&symbol={Uri.EscapeDataString(taskConfig.Symbol)}&interval=5min&outputsize={outputsize}" +

@@ -69,9 +69,7 @@ namespace DBPlugin.SQLite
                 Mode = SqliteOpenMode.ReadWriteCreate,
                 ForeignKeys = true
             };
-            string connectionString = connectionStringBuilder.ToString();
-
-            _connection = new SqliteConnection(connectionString);
+            _connection = new SqliteConnection(connectionStringBuilder.ToString());
             _connection.Open();
         }
 
@@ -250,7 +248,7 @@ namespace DBPlugin.SQLite
                 if (!reader.Read())
                     return false;
                 UserEntity.Data data = new() { Name = reader.GetString(1), LoginName = loginName };
-                userEntity = UserEntity.Create((EntityId)reader.GetInt32(0));
+                userEntity = UserEntity.Create(reader.GetInt32(0));
                 IDataManager.UpdateEntity<UserEntity, UserEntity.Data>(userEntity, data);
                 return true;
             }
@@ -526,12 +524,11 @@ namespace DBPlugin.SQLite
                     // null HolidayGroup.
                     if (!reader.IsDBNull(7))
                     {
-                        var getHolidays = ParentDataManager.GetHolidayGroupList(new() { Id = reader.GetInt64(7) }, default, default, -1);
-                        holidayGroup = getHolidays[0];
+                        var holidayGroups = ParentDataManager.GetHolidayGroupList(new() { Id = reader.GetInt64(7) }, default, default, -1);
+                        holidayGroup = holidayGroups[0];
                     }
                     else
                         holidayGroup = null;
-                    var holidayGroup2 = holidayGroup;
                     var currency = CurrencyEntity.Create(reader.GetInt64(0));
                     IDataManager.UpdateEntity<CurrencyEntity, CurrencyEntity.Data>(currency, new CurrencyEntity.Data
                     {
@@ -541,7 +538,7 @@ namespace DBPlugin.SQLite
                         OpenTime = reader.IsDBNull(4) ? null : reader.GetDateTime(4).ToLocalTime(),
                         CloseTime = reader.IsDBNull(5) ? null : reader.GetDateTime(5).ToLocalTime(),
                         WorkingDays = reader.IsDBNull(6) ? null : new DaysSelector(reader.GetByte(6)),
-                        HolidayGroup = holidayGroup2
+                        HolidayGroup = holidayGroup
                     });
                     entities.Add(currency);
                 }
@@ -1391,7 +1388,7 @@ namespace DBPlugin.SQLite
                     {
                         Name = reader.GetString(1),
                         Enabled = reader.GetBoolean(2),
-                        EntityId = (EntityId)reader.GetInt64(3),
+                        EntityId = reader.GetInt64(3),
                         EntityType = (EntityType)reader.GetInt32(4),
                         Resolution = (DownloadResolution)reader.GetInt32(5),
                         PluginId = reader.GetString(6),
@@ -1707,7 +1704,7 @@ namespace DBPlugin.SQLite
                         Graph = graph,
                         Type = (GraphSeriesType)reader.GetInt32(2),
                         EntityType = (EntityType)reader.GetInt32(3),
-                        EntityId = (EntityId)reader.GetInt64(4),
+                        EntityId = reader.GetInt64(4),
                         Number = reader.GetInt32(5),
                         ConfigJson = reader.GetString(6)
                     });
