@@ -235,8 +235,7 @@ namespace DBPlugin.SQLite
             // child store is asked again on each call.
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.DESC, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.DESC, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -283,8 +282,7 @@ namespace DBPlugin.SQLite
             {
                 // Loads every currency with no filter and no limit; the order passed here does not
                 // matter because results are re-sorted below.
-                var temp = _childDataManager.GetCurrencyList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetCurrencyList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -315,8 +313,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(DashboardEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetDashboardList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetDashboardList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -344,8 +341,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(DownloaderTaskEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetDownloaderTaskList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetDownloaderTaskList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -381,8 +377,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(GraphEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetGraphList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetGraphList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -410,8 +405,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(GraphSeriesEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetGraphSeriesList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetGraphSeriesList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -444,8 +438,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(HolidayGroupEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetHolidayGroupList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetHolidayGroupList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -475,8 +468,7 @@ namespace DBPlugin.SQLite
             {
                 // The initial load requests date order, but the cached set is unordered and is
                 // sorted again below.
-                var temp = _childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.DATE, EntityOrder.ASC, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.DATE, EntityOrder.ASC, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -506,8 +498,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(InstrumentHistoryEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.DESC, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.DESC, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -546,8 +537,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(InstrumentEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetInstrumentList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetInstrumentList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -579,8 +569,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(MarketEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetMarketList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetMarketList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -610,8 +599,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(PortfolioEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetPortfolioList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetPortfolioList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -641,8 +629,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(PositionEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetPositionList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetPositionList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -685,8 +672,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(TransactionEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetTransactionList(null, 0, EntityOrder.DESC, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetTransactionList(null, 0, EntityOrder.DESC, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);
@@ -720,8 +706,7 @@ namespace DBPlugin.SQLite
             var entities = GetEntitiesFromCache(typeof(WidgetEntity));
             if (entities.Count == 0)
             {
-                var temp = _childDataManager.GetWidgetList(null, 0, 0, -1);
-                AddToCache(temp);
+                AddToCache(_childDataManager.GetWidgetList(null, 0, 0, -1));
             }
             lock (_lock)
                 entities = new Dictionary<EntityId, Entity>(entities);

@@ -34,7 +34,7 @@ namespace ZaldeTia.API.Entity
                 SourceType = HistorySource.MANUAL;
                 // Manual entries carry source id 0, not the new-entity id, so a manual source
                 // refers to no stored source.
-                SourceId = (EntityId)0L;
+                SourceId = 0L;
             }
 
             private CurrencyEntity _currency;

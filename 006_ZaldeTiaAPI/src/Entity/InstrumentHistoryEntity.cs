@@ -33,7 +33,7 @@ namespace ZaldeTia.API.Entity
                 Value = default;
                 SourceType = HistorySource.MANUAL;
                 // Manual entries carry source id 0 rather than the new-entity id.
-                SourceId = (EntityId)0L;
+                SourceId = 0L;
             }
 
             private InstrumentEntity _instrument;
