@@ -672,7 +672,7 @@ namespace ZaldeTia
             return _dataManager.GetDownloaderTaskList(new DownloaderTaskEntity.Filters
             {
                 EntityType = entityType,
-                EntityId = (EntityId)entityId
+                EntityId = entityId
             });
         }
 

@@ -129,7 +129,7 @@ namespace ZaldeTia.Data.DataGridFiller
             await LoadingDialog.ShowLoading(() => Utils.ExecuteInLock(LockType.READ, () =>
             {
                 this._entities.Clear();
-                this._entities.AddRange(IZaldeTiaApp.Instance.DataManager.GetDownloaderTaskList(new DownloaderTaskEntity.Filters() { EntityId = (EntityId)this._entityId, EntityType = this._entityType }));
+                this._entities.AddRange(IZaldeTiaApp.Instance.DataManager.GetDownloaderTaskList(new DownloaderTaskEntity.Filters() { EntityId = this._entityId, EntityType = this._entityType }));
             }), "Loading download tasks");
             this._sorter.Sort();
         }

@@ -119,11 +119,11 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
     private void buttonHistoryAdd_Click(object? sender, EventArgs e)
     {
         // The history needs a reference currency, so none can be added until one is set.
-        if (_referenceCurrency == null!)
+        if (_referenceCurrency == null)
         {
             MessageBox.Show("You have to set the reference currency in settings first.", "Reference currency not set", MessageBoxButtons.OK, MessageBoxIcon.Error);
             return;
-        };
+        }
 
         if (!ValidateHistoryData())
             return;
@@ -469,14 +469,14 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
                         {
                             //check if user modified the most recent value will be overwritten
                             //in this case we want to keep the change
-                            var tmp = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = editableCurrencyEntity.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
-                            if (tmp.Count != 0)
+                            var newestStoredHistory = dataManager.GetCurrencyHistoryList(new CurrencyHistoryEntity.Filters() { CurrencyId = editableCurrencyEntity.Id }, CurrencyHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
+                            if (newestStoredHistory.Count != 0)
                             {
-                                CurrencyHistoryEntity entity = tmp[0];
+                                CurrencyHistoryEntity entity = newestStoredHistory[0];
                                 // A stored record newer than anything in the grid keeps its value
                                 // as the currency value, unless the user deleted that record on
                                 // this screen.
-                                if (!_deletedHistory.Contains(tmp[0]) && entity.Date > (mostRecentHistoryRecord?.Date ?? DateTime.MinValue))
+                                if (!_deletedHistory.Contains(entity) && entity.Date > (mostRecentHistoryRecord?.Date ?? DateTime.MinValue))
                                     editableCurrencyEntity.SetValue(entity.Value);
                             }
                         }
@@ -525,7 +525,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
         IDataManager dataManager = IZaldeTiaApp.Instance.DataManager;
         foreach (EditableCurrencyHistoryEntity entity in _modifiedHistory)
         {
-            // Read before Save for the same reason: it decides between ADD and MODIFICATION.
+            // Read before Save for the same reason: it decides between ADDITION and MODIFICATION.
             bool isNew = entity.IsNew;
             entity.Save(dataManager);
             CurrencyHistoryEntity entityBase = entity.BaseEntity;
@@ -576,15 +576,15 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
         // The reference currency's history cannot be added to, modified or deleted here.
         bool isDisplayedReference = _referenceCurrency?.Id == _displayedEntity!.Id;
 
-        bool isItemFocused = multiLevelDataGridViewHistory.SelectedIndices.Count == 1;
+        bool isSingleItemSelected = multiLevelDataGridViewHistory.SelectedIndices.Count == 1;
         bool isItemSelected = multiLevelDataGridViewHistory.SelectedIndices.Count > 0;
         bool isOnlyUserItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.MANUAL);
-        bool isOnlyNotFileItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.MANUAL, HistorySource.DOWNLOAD);
+        bool isOnlyNotComputedItemSelected = isItemSelected && IsAllSelectedItemFromSource(HistorySource.MANUAL, HistorySource.DOWNLOAD);
         buttonHistoryAdd.Enabled = !isDisplayedReference;
         // Modify needs exactly one selected row, and it must have been entered by the user.
-        buttonHistoryUpdate.Enabled = isItemFocused && isOnlyUserItemSelected && !isDisplayedReference;
+        buttonHistoryUpdate.Enabled = isSingleItemSelected && isOnlyUserItemSelected && !isDisplayedReference;
         // Delete accepts user and downloader records, but not ones from other sources.
-        buttonHistoryDelete.Enabled = isOnlyNotFileItemSelected && !isDisplayedReference;
+        buttonHistoryDelete.Enabled = isOnlyNotComputedItemSelected && !isDisplayedReference;
 
         // Downloader settings need a stored currency that is not the reference currency.
         buttonDownloaderSettings.Enabled = !_displayedEntity!.IsNew && _referenceCurrency?.Id != _displayedEntity!.Id;
@@ -791,7 +791,7 @@ public partial class CurrencyDetailScreen : UserControl, IEntityScreen<CurrencyE
                     {
                         referenceCurrencyEntity = EntityUtils.GetReferenceCurrency();
                     }, "Loading reference entity");
-                    if (referenceCurrencyEntity == null!)
+                    if (referenceCurrencyEntity == null)
                     {
                         ScreenUtils.ShowErrorMessageBox("Loading of new reference currency failed. Screen will be closed to prevent data corruption.");
                         return false;

@@ -61,7 +61,7 @@ namespace ZaldeTia.UI.Screen
         public DownloaderTaskDetailScreen(long id, long entityId, EntityType entityType, bool needLoad = true, IScreen? previousScreen = null) : this()
         {
             _previousScreen = previousScreen;
-            _displayedEntity = DownloaderTaskEntity.Create((EntityId)id).AsEditable().SetEntityId((EntityId)entityId).SetEntityType(entityType);
+            _displayedEntity = DownloaderTaskEntity.Create(id).AsEditable().SetEntityId(entityId).SetEntityType(entityType);
             // With needLoad false, the in-memory entity is shown as is and no database read
             // happens.
             _isEntityLoaded = !needLoad;
@@ -237,7 +237,7 @@ namespace ZaldeTia.UI.Screen
                 .SetPluginConfig(_selectedPlugin.Json)
                 .SetLastRun(DateTime.MinValue);
 
-            // Read before Save, so the notification reports ADDED or MODIFIED from the state
+            // Read before Save, so the notification reports ADDITION or MODIFICATION from the state
             // before saving.
             var isNew = editableTask.IsNew;
 
@@ -289,7 +289,7 @@ namespace ZaldeTia.UI.Screen
 
         public void CloseScreen()
         {
-            // force bypasses the close checks, so callers must already have handled unsaved
+            // askForClose: false bypasses the close checks, so callers must already have handled unsaved
             // changes.
             BaseForm!.SwitchScreen(PreviousScreen!, disposePrevious: true, askForClose: false);
         }

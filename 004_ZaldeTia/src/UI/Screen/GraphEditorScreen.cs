@@ -844,7 +844,7 @@ namespace ZaldeTia.UI.Screen
             if (sender == this || !IsHandleCreated)
                 return;
 
-            _dataUpdateQueue.Process(e!);
+            _dataUpdateQueue.Process(e);
         }
 
         private async Task UpdateData(DataChangedEventArgs e)

@@ -102,7 +102,7 @@ namespace ZaldeTia.UI.Screen
         {
             _previousScreen = previousScreen;
 
-            _displayedEntity = HolidayGroupEntity.Create((EntityId)id);
+            _displayedEntity = HolidayGroupEntity.Create(id);
             // With needLoad false, the entity built from the id alone is displayed as it is. Its
             // name and note are whatever Create gives it.
             _isEntityLoaded = !needLoad;
@@ -253,7 +253,7 @@ namespace ZaldeTia.UI.Screen
                     .SetNote(textBoxNote.Text);
 
             // IsNew is read before saving, because saving is expected to change it. The flag
-            // chooses CREATION or MODIFICATION for the notice.
+            // chooses ADDITION or MODIFICATION for the notice.
             bool isNew = groupEntity.IsNew;
 
             DataChangedEventArgs dataChangedArgs = new();

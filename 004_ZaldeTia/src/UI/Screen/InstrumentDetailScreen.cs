@@ -385,9 +385,9 @@ namespace ZaldeTia.UI.Screen
         {
             bool historyContendsData = _historyFiller.RowCount != 0;
             bool singleSelectedInHistoryGrid = multiLevelDataGridViewHistory.SelectedIndices.Count == 1;
-            bool multipleSelectedInHistoryGrid = multiLevelDataGridViewHistory.SelectedIndices.Count > 0;
-            bool allSelectedInHistoryAreFromUser = multipleSelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.MANUAL);
-            bool allSelectedInHistoryAreNotComputed = multipleSelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.MANUAL, HistorySource.DOWNLOAD);
+            bool anySelectedInHistoryGrid = multiLevelDataGridViewHistory.SelectedIndices.Count > 0;
+            bool allSelectedInHistoryAreFromUser = anySelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.MANUAL);
+            bool allSelectedInHistoryAreNotComputed = anySelectedInHistoryGrid && IsAllSelectedItemFromSource(HistorySource.MANUAL, HistorySource.DOWNLOAD);
 
             // The currency cannot be changed once any history row exists. The designer starts the
             // combo box disabled, and this line sets its real state.

@@ -71,7 +71,7 @@ public partial class LoginScreen : UserControl, IScreen
             if (exception is IncorrectCredentialsException)
                 ScreenUtils.ShowErrorMessageBox("Wrong username or password!");
             else
-                ScreenUtils.ShowErrorMessageBox("Check your database settings.\nError: " + exception!.Message);
+                ScreenUtils.ShowErrorMessageBox("Check your database settings.\nError: " + exception.Message);
             buttonSettings.Visible = true;
             // The data manager is discarded after a failure so the next attempt initializes it
             // again with the current settings.

@@ -207,7 +207,7 @@ namespace ZaldeTia.UI.Screen
                 .SetName(textBoxName.Text)
                 .SetOpenTime(Utils.ConvertToLocalTimeZone(dateTimePickerOpenTime.Value, SelectedTimeZone))
                 .SetCloseTime(Utils.ConvertToLocalTimeZone(dateTimePickerCloseTime.Value, SelectedTimeZone))
-                .SetTimeZone((TimeZoneInfo)comboBoxTimeZone.SelectedItem)
+                .SetTimeZone(SelectedTimeZone)
                 .SetHolidayGroup(selectedHolidays?.Id != Entity.NEW_ENTITY_ID ? selectedHolidays : null)
                 .SetWorkingDays(workingDays);
             

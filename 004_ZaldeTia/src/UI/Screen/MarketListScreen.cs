@@ -99,13 +99,13 @@ namespace ZaldeTia.UI.Screen {
     }
 
     private void ShowSelectedItemDetail() {
-      MarketEntity selectedPosition = ScreenUtils.GetSingleSelectedItem(multiLevelDataGridViewMarket, _dataGridFiller);
+      MarketEntity selectedMarket = ScreenUtils.GetSingleSelectedItem(multiLevelDataGridViewMarket, _dataGridFiller);
       // Double click also lands here, so the disabled Detail button stands for "not exactly one
       // row selected".
-      if (!buttonDetail.Enabled || selectedPosition == null)
+      if (!buttonDetail.Enabled || selectedMarket == null)
         return;
 
-      _detailScreen = new MarketDetailScreen(selectedPosition, this);
+      _detailScreen = new MarketDetailScreen(selectedMarket, this);
       BaseForm.SwitchScreen(_detailScreen, false, true);
     }
 

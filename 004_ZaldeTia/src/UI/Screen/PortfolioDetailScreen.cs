@@ -134,7 +134,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         _previousScreen = previousScreen;
         // Only the id is known here. When needLoad is true, LoadDataAsync replaces this stub with
         // the portfolio read from the database.
-        _displayedEntity = PortfolioEntity.Create((EntityId)id);
+        _displayedEntity = PortfolioEntity.Create(id);
         _isEntityLoaded = !needLoad;
         _positionFiller = new PositionDataGridFiller(_displayedEntity);
     }
@@ -1158,7 +1158,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
                 !CheckInstrumentHistoryChanged(e, refreshState) ||
                 !CheckCurrencyChanged(e, refreshState) ||
                 !CheckCurrencyHistoryChanged(e, refreshState) ||
-                !CheckPositionAndTransactionChangedAsync(e, refreshState)
+                !CheckPositionAndTransactionChanged(e, refreshState)
             ) { CloseScreen(); return; }
 
             await RefreshAfterDataChangeAsync(refreshState, editorState);
@@ -1176,11 +1176,11 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         {
             if (IsBasicDataChanged())
             {
-                var result1 = MessageBox.Show(
+                var result = MessageBox.Show(
                     "Portfolio was changed by other control! Do you want to reload data and lose changes you made here?", "Portfolio changed",
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 // Choosing No keeps the local edits, and the basic information is not reloaded.
-                if (result1 != DialogResult.Yes) return true;
+                if (result != DialogResult.Yes) return true;
             }
             state.BasicInfoNeedRefresh = true;
         }
@@ -1314,7 +1314,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
         return true;
     }
 
-    private bool CheckPositionAndTransactionChangedAsync(DataChangedEventArgs e, OnDataChagedRefreshState state)
+    private bool CheckPositionAndTransactionChanged(DataChangedEventArgs e, OnDataChagedRefreshState state)
     {
         if (!e.IsEntityTypeChanged<TransactionEntity>()
             || e.IsEntityTypeChanged<CurrencyHistoryEntity>()) return true; // If only price of instrument has changed in portfolio's currency, there is no need to check for new positions or recalculate instrument, price and earning
@@ -1421,7 +1421,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
             {
                 conflictingTransactions = conflictingTransactions.ToList();
                 // MODIFICATION CONFLICT 
-                var result1 = MessageBox.Show(
+                var result = MessageBox.Show(
                     "Transaction modified in this screen was already removed in another control. Do you want to preserve your current changes?",
                     "Modification conflict",
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -1436,7 +1436,7 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
                     var sortingSuspended = transactionFiller.Sorter.SuspendSorting();
                     foreach (var transaction in group)
                     {
-                        if (result1 == DialogResult.Yes)
+                        if (result == DialogResult.Yes)
                         {
                             _modifiedTransactions[position].TryGetValue(transaction, out var originalTransaction);
                             // Keeping the local edits means reinserting the removed transaction as
@@ -1508,13 +1508,13 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
 
         if (!conflictingTransactions.Any()) return;
 
-        var result1 = MessageBox.Show(
+        var result = MessageBox.Show(
             "Transactions modified in this screen were already modified and saved in another control. Do you want to preserve your current changes?",
             "Modification conflict",
             MessageBoxButtons.YesNo, MessageBoxIcon.Question);
         // Choosing Yes keeps the local version, which overwrites the external change on save.
         // Choosing No discards the local edit and shows the saved version.
-        if (result1 == DialogResult.Yes) return;
+        if (result == DialogResult.Yes) return;
 
         var groupedTransactions = conflictingTransactions.GroupBy(t => t.Position);
         foreach (var group in groupedTransactions)
@@ -1600,8 +1600,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
                     transaction.SetPosition(newEditablePosition);
                 }
                 _positionFiller.Remove(positionEditable);
-                var position = _positionFiller.Add(newEditablePosition);
-                var transactionFiller = _positionFiller.GetSubDataGridFillerWithoutLoading(position);
+                var positionIndex = _positionFiller.Add(newEditablePosition);
+                var transactionFiller = _positionFiller.GetSubDataGridFillerWithoutLoading(positionIndex);
                 transactionFiller.AddRange(transactions);
                 _modifiedPositions.Remove(positionEditable);
                 _modifiedPositions.Add(newEditablePosition);
@@ -1745,8 +1745,8 @@ public class PortfolioDetailScreen : UserControl, IEntityScreen<PortfolioEntity>
             _updatePriceOnInstrumentSelection = false;
             try
             {
-                var selectedInstrument = ((InstrumentEntity)comboBoxTransactionInstrument.SelectedItem)?.Id;
-                FillGuiTransactionInstrument(selectedInstrument);
+                var selectedInstrumentId = ((InstrumentEntity)comboBoxTransactionInstrument.SelectedItem)?.Id;
+                FillGuiTransactionInstrument(selectedInstrumentId);
             }
             finally
             {

@@ -75,10 +75,10 @@ namespace ZaldeTia.UI.Screen
         {
             // The Detail and Delete buttons are enabled only when exactly one row is selected;
             // zero or several selected rows disable both.
-            var notNeedFurtherCheckEnabled = multiLevelDataGridViewPortfolio.SelectedIndices.Count == 1;
+            var singleSelected = multiLevelDataGridViewPortfolio.SelectedIndices.Count == 1;
 
-            buttonDetail.Enabled = notNeedFurtherCheckEnabled;
-            buttonDelete.Enabled = notNeedFurtherCheckEnabled;
+            buttonDetail.Enabled = singleSelected;
+            buttonDelete.Enabled = singleSelected;
         }
 
         private void buttonNew_Click(object sender, EventArgs e)

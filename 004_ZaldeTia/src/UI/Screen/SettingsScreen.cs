@@ -131,9 +131,9 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
         // maps to its row. Example: if the list starts with Monday (1), Sunday (0) goes to (0 + 7
         // - 1) % 7 = 6, the last row. The + 7 keeps the value from going negative before the
         // modulo.
-        var su = (int)checkedListBoxCurrencyWorkingDays.Items[0];
+        var firstListDay = (int)checkedListBoxCurrencyWorkingDays.Items[0];
         foreach (var day in (DayOfWeek[])Enum.GetValues(typeof(DayOfWeek))) {
-            checkedListBoxCurrencyWorkingDays.SetItemChecked(((int)day + 7 - su) % 7, currencyDefaultWorkingDays.IsSelected(day));
+            checkedListBoxCurrencyWorkingDays.SetItemChecked(((int)day + 7 - firstListDay) % 7, currencyDefaultWorkingDays.IsSelected(day));
         }
 
         dateTimePickerCurrencyOpenTime.Value = _settings.GetSettingAsValueOrDefault(
@@ -438,7 +438,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
         // value of 1.0 and a history entry of 1.0 at DefaultReferenceCurrencyDate, with no
         // recalculation of other currencies.
         if (editableSetting.IsNew) {
-            var cash = CurrencyHistoryEntity.CreateNew().AsEditable()
+            var initialHistory = CurrencyHistoryEntity.CreateNew().AsEditable()
                 .SetDate(DefaultReferenceCurrencyDate)
                 .SetValue(1.0m)
                 .SetCurrency(currency)
@@ -446,11 +446,11 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
 
             var editableCurrency = currency.AsEditable().SetValue(1.0m);
 
-            cash.Save(dataManager);
+            initialHistory.Save(dataManager);
             editableCurrency.Save(dataManager);
 
             dataChangedArgs.AddChangedEntity(currency, DataChangeType.MODIFICATION);
-            dataChangedArgs.AddChangedEntity(cash.BaseEntity, DataChangeType.ADDITION);
+            dataChangedArgs.AddChangedEntity(initialHistory.BaseEntity, DataChangeType.ADDITION);
         }
         else if (_isReferenceCurrencySet) {
             ReferenceCurrencyChanger.ChangeReferenceCurrency(currency, dataChangedArgs);
@@ -564,7 +564,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
         // After an update the list is re-sorted, and the selection is restored by id rather than
         // by index.
         _currencies.Sort((a, b) => string.Compare(a.ShortName, b.ShortName, StringComparison.CurrentCultureIgnoreCase));
-        FillGuiCurrency(selectedCurrencyId ?? null);
+        FillGuiCurrency(selectedCurrencyId);
     }
     private void OnHolidayGroupChanged(DataChangedEventArgs e) {
         var selectedGroupId = ((HolidayGroupEntity)comboBoxCurrencyHolidays.SelectedItem)?.Id;
@@ -572,7 +572,7 @@ public sealed partial class SettingsScreen : UserControl, IScreen, ICloseableScr
         // Sorting by name also moves the placeholder, since it is an ordinary list entry. The
         // selection is restored by id.
         _holidays.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.CurrentCultureIgnoreCase));
-        FillGuiHolidays(selectedGroupId ?? null);
+        FillGuiHolidays(selectedGroupId);
     }
 
     #endregion

@@ -233,15 +233,15 @@ public partial class GraphAddSeriesDialog : UserControl, IScreen, ICloseableScre
         if (_graphType != GraphType.PRICE || treeNode.Nodes.Count == 0)
             return;
 
-        bool anyUncheck = true;
+        bool allChildrenChecked = true;
 
         foreach (TreeNode parentChildNode in treeNode.Nodes)
         {
-            anyUncheck &= parentChildNode.Checked;
+            allChildrenChecked &= parentChildNode.Checked;
         }
         
-        if (treeNode.Checked != anyUncheck)
-            treeNode.Checked = anyUncheck;
+        if (treeNode.Checked != allChildrenChecked)
+            treeNode.Checked = allChildrenChecked;
     }
 
     /// <summary>

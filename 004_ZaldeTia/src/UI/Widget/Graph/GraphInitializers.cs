@@ -111,7 +111,7 @@ namespace ZaldeTia.UI.Widget.Graph
             // NEW_ENTITY_ID in the config means no currency was chosen, so the reference currency
             // is used.
             var currency = config.CurrencyId != (long)Entity.NEW_ENTITY_ID ?
-                EntityUtils.GetCurrency((EntityId)config.CurrencyId) : EntityUtils.GetReferenceCurrency();
+                EntityUtils.GetCurrency(config.CurrencyId) : EntityUtils.GetReferenceCurrency();
             if (currency == null) throw new InvalidOperationException("Currency of the graph does not exist.");
 
             // Every series is converted into this currency, so one unit applies to the whole axis.
@@ -175,7 +175,7 @@ namespace ZaldeTia.UI.Widget.Graph
             // NEW_ENTITY_ID in the config means no currency was chosen, so the reference currency
             // is used.
             var currency = config.CurrencyId != (long)Entity.NEW_ENTITY_ID ?
-                EntityUtils.GetCurrency((EntityId)config.CurrencyId) : EntityUtils.GetReferenceCurrency();
+                EntityUtils.GetCurrency(config.CurrencyId) : EntityUtils.GetReferenceCurrency();
 
             valuesName = "Earnings";
             // Unlike the price graph, valuesName is set before this check, and the currency is

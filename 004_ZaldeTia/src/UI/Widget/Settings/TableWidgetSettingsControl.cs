@@ -63,7 +63,7 @@ public partial class TableWidgetSettingsControl : UserControl, IWidgetSettingsCo
         var config = new TableWidgetConfig()
         {
             TypeId = ((TableWidgetType)comboBoxType.SelectedItem!).Id,
-            EntityId = comboBoxParent.Visible ? ((Entity)comboBoxParent.SelectedItem!).Id : (EntityId)(-1L)
+            EntityId = comboBoxParent.Visible ? ((Entity)comboBoxParent.SelectedItem!).Id : Entity.NEW_ENTITY_ID
         };
         return JObject.FromObject(config).ToString();
     }
