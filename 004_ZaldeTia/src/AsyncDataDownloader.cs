@@ -201,7 +201,7 @@ namespace ZaldeTia
                 data.Holidays = GetHolidayEntitiesForGroup(instrument.Market.HolidayGroup);
                 // Sibling tasks for the same instrument are needed to compare priorities when a
                 // stored record came from another task.
-                data.OtherTasks = GetDownloaderTasksForEntity((long)instrument.Id, EntityType.INSTRUMENT);
+                data.OtherTasks = GetDownloaderTasksForEntity(instrument.Id, EntityType.INSTRUMENT);
             }
             catch (Exception e)
             {
@@ -303,7 +303,7 @@ namespace ZaldeTia
                 data.History = GetCurrencyHistoryEntitiesFromDate(currency, data.DownloadBeginDate);
                 data.Market = GetCurrencyMarket(currency);
                 data.Holidays = GetHolidayEntitiesForGroup(data.Market.HolidayGroup);
-                data.OtherTasks = GetDownloaderTasksForEntity((long)currency.Id, EntityType.CURRENCY);
+                data.OtherTasks = GetDownloaderTasksForEntity(currency.Id, EntityType.CURRENCY);
             }
             catch (Exception e)
             {
@@ -728,9 +728,9 @@ namespace ZaldeTia
         /// </summary>
         private static DateTime AlignToMinutesMultiple(DateTime dateTime, int multiple)
         {
-            var minutesMod5 = dateTime.Minute % multiple;
-            if (minutesMod5 == 0) return dateTime;
-            return dateTime.AddMinutes(multiple - minutesMod5);
+            var remainder = dateTime.Minute % multiple;
+            if (remainder == 0) return dateTime;
+            return dateTime.AddMinutes(multiple - remainder);
         }
 
         private void BumpTaskLastRunTime(DownloaderTaskEntity task)

@@ -144,8 +144,8 @@ namespace ZaldeTia.Data
                 IDataManager dm = IZaldeTiaApp.Instance.DataManager;
                 // Only the newest history entry is used. With no history, the instrument is left
                 // untouched and null is returned.
-                List<InstrumentHistoryEntity> historyA = dm.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrumentId }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
-                if (historyA.Count == 0)
+                List<InstrumentHistoryEntity> latestHistory = dm.GetInstrumentHistoryList(new InstrumentHistoryEntity.Filters { InstrumentId = instrumentId }, InstrumentHistoryEntity.OrderBy.DATE, EntityOrder.DESC, 1);
+                if (latestHistory.Count == 0)
                     return;
                 
                 // GetInstrument takes a read lock inside this write lock, so the lock must allow
@@ -156,7 +156,7 @@ namespace ZaldeTia.Data
                 
                 // The price is saved even when it equals the current one, unlike the currency
                 // update below.
-                EditableInstrumentEntity ei = instrument.AsEditable().SetPrice(historyA[0].Value);
+                EditableInstrumentEntity ei = instrument.AsEditable().SetPrice(latestHistory[0].Value);
                 ei.Save(dm);
                 updatedInstrument = ei.BaseEntity;
             });

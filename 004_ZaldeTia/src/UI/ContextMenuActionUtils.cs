@@ -43,7 +43,7 @@ namespace ZaldeTia.UI
             else
             {
                 form = WindowManager.Instance.ActiveForm;
-                if (screen is IEntityScreen screenBase)
+                if (screen is IEntityScreen entityScreen)
                 {
                     // The back target is taken from the current screen, so opening an entity
                     // screen from another entity screen swaps it in place rather than stacking it.
@@ -62,7 +62,7 @@ namespace ZaldeTia.UI
                         // the previous-screen history is kept instead of reset.
                         resetPreviousScreen = false;
                     }
-                    screenBase.PreviousScreen = current;
+                    entityScreen.PreviousScreen = current;
                 }
             }
 

@@ -76,7 +76,7 @@ namespace ZaldeTia.Data.DataGridFiller
             COLUMN_INTERVAL = new SortableColumn<DownloaderTaskEntity>()
             {
                 Name = "Interval",
-                ValueGetter = e => e.Interval.ToString(@"dd\,\ hh\:mm"),
+                ValueGetter = e => e.Interval.ToString(Utils.DownloaderTimespanFormat),
                 ValueComparator = (a, b) => TimeSpan.Compare(a.Interval, b.Interval)
             };
             // A LastRun equal to DateTime.MinValue after conversion to UTC is shown as "Never".

@@ -239,7 +239,7 @@ internal class HolidayGroupDataGridFiller : IEditableDataGridFiller<HolidayGroup
         }
 
         // Create the SubDataGridFiller, if not cached already.
-        long id = (long)_entities[row].HolidayGroup.Id;
+        long id = _entities[row].HolidayGroup.Id;
         // The cache is keyed by group Id, so an updated group object with the same Id reuses its
         // existing sub-grid.
         if (_cache.TryGetValue(id, out var cachedFiller)) return cachedFiller;

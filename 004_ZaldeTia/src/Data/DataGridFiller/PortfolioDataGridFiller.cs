@@ -204,7 +204,7 @@ internal class PortfolioDataGridFiller : IRangeEditableDataGridFiller<PortfolioE
             return null;
         }
 
-        long portfolioId = (long)_entities[row].Portfolio.Id;
+        long portfolioId = _entities[row].Portfolio.Id;
         if (_cache.TryGetValue(portfolioId, out PositionDataGridFiller filler))
         {
             return filler;
@@ -228,7 +228,7 @@ internal class PortfolioDataGridFiller : IRangeEditableDataGridFiller<PortfolioE
 
         PortfolioEntity portfolioEntity = _entities[row].Portfolio;
 
-        long id = (long)portfolioEntity.Id;
+        long id = portfolioEntity.Id;
         if (_cache.TryGetValue(id, out PositionDataGridFiller cachedFiller))
         {
             return cachedFiller;
@@ -330,7 +330,7 @@ internal class PortfolioDataGridFiller : IRangeEditableDataGridFiller<PortfolioE
         // The entity must be present. IndexOf returning -1 makes RemoveAt throw before the cache
         // is touched.
         _entities.RemoveAt(IndexOf(entity));
-        _cache.Remove((long)entity.Id);
+        _cache.Remove(entity.Id);
     }
 
     public int Update(PortfolioEntity entity)

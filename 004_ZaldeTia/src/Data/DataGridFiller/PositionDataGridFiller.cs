@@ -179,7 +179,7 @@ internal class PositionDataGridFiller : IRangeEditableDataGridFiller<PositionEnt
         {
             Utils.ExecuteInLock(LockType.READ, () =>
             {
-                // Passing -1 as the last argument requests the positions of this portfolio; the
+                // Passing -1 as the last argument sets no limit on the positions of this portfolio; the
                 // same value is passed for transactions below.
                 positionEntities = dataManager.GetPositionList(
                     new PositionEntity.Filters

@@ -96,10 +96,10 @@ internal sealed class EditableTransactionEntity : TransactionEntity, IEditableEn
     /// Rebinds the pending edits to another transaction; the argument is first unwrapped to its
     /// base entity.
     /// </summary>
-    public EditableTransactionEntity CopyWithDifferentBaseEntity(TransactionEntity basePositionEntity)
+    public EditableTransactionEntity CopyWithDifferentBaseEntity(TransactionEntity baseTransactionEntity)
     {
-        basePositionEntity = EditableEntityUtils.GetBaseEntity(basePositionEntity);
-        EditableTransactionEntity transactionEntity = new EditableTransactionEntity(basePositionEntity)
+        baseTransactionEntity = EditableEntityUtils.GetBaseEntity(baseTransactionEntity);
+        EditableTransactionEntity transactionEntity = new EditableTransactionEntity(baseTransactionEntity)
         {
             _data = _data
         };

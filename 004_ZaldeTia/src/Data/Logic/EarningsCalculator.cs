@@ -60,12 +60,12 @@ namespace ZaldeTia.Data.Logic
         {
             decimal totalEarnings = default;
             decimal portfolioCost = default;
-            Dictionary<long, decimal> positionPriceChange = new Dictionary<long, decimal>();
+            Dictionary<long, decimal> positionNetAmount = new Dictionary<long, decimal>();
 
             foreach (TransactionEntity transaction in transactions)
             {
                 // Net amount per position id; sells are expected to have a negative amount.
-                positionPriceChange[transaction.Position.Id] = positionPriceChange.GetValueOrDefault(transaction.Position.Id, decimal.Zero) + transaction.Amount;
+                positionNetAmount[transaction.Position.Id] = positionNetAmount.GetValueOrDefault(transaction.Position.Id, decimal.Zero) + transaction.Amount;
                 portfolioCost += transaction.PricePortfolio * transaction.Amount;
             }
 
@@ -74,7 +74,7 @@ namespace ZaldeTia.Data.Logic
                 totalEarnings += Utils.ConvertToCurrency(
                     InstrumentDatabaseHistoryValueProvider.Instance.GetValueForDate(position.Instrument, date),
                     position.Instrument.Currency, portfolioCurrency, date)
-                    * positionPriceChange.GetValueOrDefault(position.Id, decimal.Zero);
+                    * positionNetAmount.GetValueOrDefault(position.Id, decimal.Zero);
             }
 
             return totalEarnings - portfolioCost;

@@ -161,7 +161,7 @@ public static class PerformanceCalculator
   }
 
 
-  private static double CalculatePerformanceOffset(double performance, double target, IEnumerable<TransactionEntity> transactions, DateTime targetDate, Dictionary<long, DateTime> positionMaxDateTime, bool portfolio)
+  private static double CalculatePerformanceOffset(double multiplier, double target, IEnumerable<TransactionEntity> transactions, DateTime targetDate, Dictionary<long, DateTime> positionMaxDateTime, bool portfolio)
   {
     double offset = 0d;
     foreach (var transactionRecord in transactions)
@@ -169,7 +169,7 @@ public static class PerformanceCalculator
       // Closed positions compound only up to their last transaction, so their cash flows do not
       // keep growing to the target date.
       var toDate = positionMaxDateTime.GetValueOrDefault(transactionRecord.Position.Id, targetDate);
-      offset += (double)transactionRecord.Amount * (double)(portfolio ? transactionRecord.PricePortfolio : transactionRecord.Price) * Math.Pow(performance, (toDate - transactionRecord.Date).TotalDays);
+      offset += (double)transactionRecord.Amount * (double)(portfolio ? transactionRecord.PricePortfolio : transactionRecord.Price) * Math.Pow(multiplier, (toDate - transactionRecord.Date).TotalDays);
     }
     return target - offset;
   }

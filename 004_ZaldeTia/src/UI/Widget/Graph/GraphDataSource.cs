@@ -295,9 +295,9 @@ namespace ZaldeTia.UI.Widget.Graph
     {
         private readonly long _portfolioId;
 
-        public PortfolioTransactionsDataSource(long positionId, GraphRange range) : base(range)
+        public PortfolioTransactionsDataSource(long portfolioId, GraphRange range) : base(range)
         {
-            _portfolioId = positionId;
+            _portfolioId = portfolioId;
         }
 
         public override bool IsUpdateDataNeeded(DataChangedEventArgs e)

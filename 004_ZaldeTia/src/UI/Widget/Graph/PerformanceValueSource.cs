@@ -48,7 +48,7 @@ public class PerformanceValueSource : IGraphValueSource {
         DateTime date = GraphIntervalUtils.DateTimeToIntervalDateTime(start.Date, _interval);
 
         // Store entities processed as well as transactions related to them.
-        HashSet<PositionEntity> forward = new HashSet<PositionEntity>();
+        HashSet<PositionEntity> positions = new HashSet<PositionEntity>();
         List<TransactionEntity> currentTransactions = new List<TransactionEntity>();
 
         // The data point that is currently being processed.
@@ -75,7 +75,7 @@ public class PerformanceValueSource : IGraphValueSource {
                 if (transaction != null) {
                     currentTransactions.Add(transaction);
                     // The set keeps each position once, however many transactions it has.
-                    forward.Add(transaction.Position!);
+                    positions.Add(transaction.Position!);
 
                     // In case there is no previous data loaded, preload a new value interval.
                     if (!instrumentValueProvider!.IsPreloaded(transaction!.Position!.Instrument!)) {
@@ -105,12 +105,12 @@ public class PerformanceValueSource : IGraphValueSource {
                 if (_entityType == EntityType.POSITION) {
                     // For POSITION, every transaction is assumed to belong to one position, so the
                     // first entry in the set stands for it.
-                    var singlePosition = forward.First();
+                    var singlePosition = positions.First();
                     performance = (double)PerformanceCalculator.CalculatePositionPerformance(
                         singlePosition, instrumentValueProvider.GetValueForDate(singlePosition.Instrument!, date), currentTransactions, date);
                 } else {
                     performance = (double)PerformanceCalculator.CalculatePortfolioPerformance(
-                        forward, currentTransactions, _currency!, date, instrumentValueProvider, currencyValueProvider);
+                        positions, currentTransactions, _currency!, date, instrumentValueProvider, currencyValueProvider);
                 }
             }
 
