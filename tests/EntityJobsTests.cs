@@ -15,7 +15,7 @@ using EntityUtils = ZaldeTia.Data.EntityUtils;
 namespace Tests
 {
     /// <summary>
-    /// Portfolio, instrument, market, currency and holiday jobs (J13-J31) on the tests' database:
+    /// Portfolio, instrument, market, currency and holiday jobs on the tests' database:
     /// the detail screens on one UI thread with a message loop (message boxes are answered through
     /// their buttons), the delete cascades and fillers of EntityUtils and Data.
     /// </summary>
@@ -159,7 +159,7 @@ namespace Tests
         // ---------------------------------------- Portfolios ----------------------------------------
 
         [Fact]
-        public void J13_PortfolioListShowsEarningsAndPerformanceOfTheEnteredTransactions()
+        public void PortfolioListShowsEarningsAndPerformanceOfTheEnteredTransactions()
         {
             OnUi(async () =>
             {
@@ -191,7 +191,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_NewPortfolioNeedsNameAndCurrencyAndIsSaved()
+        public void NewPortfolioNeedsNameAndCurrencyAndIsSaved()
         {
             var currency = NewCurrency();
             OnUi(async () =>
@@ -211,7 +211,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_BuysAndSellsAreRecordedAndABelowZeroSellIsRefused()
+        public void BuysAndSellsAreRecordedAndABelowZeroSellIsRefused()
         {
             // 1 USD = 0.90 on the day of the buy: the price in the portfolio is 90.
             var usd = NewCurrency((s_d1.AddHours(-1), 0.9m));
@@ -240,7 +240,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_ATransactionMovedToAnotherInstrumentLeavesBothPositionsRecalculated()
+        public void ATransactionMovedToAnotherInstrumentLeavesBothPositionsRecalculated()
         {
             var usd = NewCurrency();
             var a = NewInstrument(usd, (s_d1.AddHours(-1), 100m));
@@ -267,7 +267,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_RemovingThePositionsLastTransactionRemovesThePosition()
+        public void RemovingThePositionsLastTransactionRemovesThePosition()
         {
             var usd = NewCurrency();
             var instrument = NewInstrument(usd, (s_d1.AddHours(-1), 100m));
@@ -289,7 +289,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_DeletingAPortfolioRemovesItsPositionsAndRepricesTheInstrument()
+        public void DeletingAPortfolioRemovesItsPositionsAndRepricesTheInstrument()
         {
             var usd = NewCurrency();
             var instrument = NewInstrument(usd, (s_d1, 200m));
@@ -309,7 +309,7 @@ namespace Tests
         // ---------------------------------------- Instruments ----------------------------------------
 
         [Fact]
-        public void J20_NewInstrumentNeedsItsMarketAndIsSaved()
+        public void NewInstrumentNeedsItsMarketAndIsSaved()
         {
             var currency = NewCurrency();
             var market = NewMarket();
@@ -332,7 +332,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_PriceEnteredByHandBecomesTheInstrumentsPrice()
+        public void PriceEnteredByHandBecomesTheInstrumentsPrice()
         {
             var instrument = NewInstrument(NewCurrency(), (s_d1, 100m));
             OnUi(async () =>
@@ -353,7 +353,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_AnInstrumentInAPositionIsNotDeletedAnUnusedOneIsWithItsHistory()
+        public void AnInstrumentInAPositionIsNotDeletedAnUnusedOneIsWithItsHistory()
         {
             var usd = NewCurrency();
             var used = NewInstrument(usd, (s_d1, 10m));
@@ -368,7 +368,7 @@ namespace Tests
         // ---------------------------------------- Markets ----------------------------------------
 
         [Fact]
-        public void J25_NewMarketStartsInTheLocalZoneOnWeekdaysAndIsSaved()
+        public void NewMarketStartsInTheLocalZoneOnWeekdaysAndIsSaved()
         {
             var holidays = NewHolidayGroup();
             OnUi(async () =>
@@ -388,7 +388,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_AMarketOfAnInstrumentIsNotDeletedAnUnusedOneIs()
+        public void AMarketOfAnInstrumentIsNotDeletedAnUnusedOneIs()
         {
             var used = NewInstrument(NewCurrency()).Market;
             var unused = NewMarket();
@@ -400,7 +400,7 @@ namespace Tests
         // ---------------------------------------- Currencies ----------------------------------------
 
         [Fact]
-        public void J27_CurrencyWithOwnHoursIsSavedAndThenCountsAsUnchanged()
+        public void CurrencyWithOwnHoursIsSavedAndThenCountsAsUnchanged()
         {
             OnUi(async () =>
             {
@@ -427,7 +427,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J28_ChangedRateRepricesTheTransactionsOfDependentPortfolios()
+        public void ChangedRateRepricesTheTransactionsOfDependentPortfolios()
         {
             var usd = NewCurrency((s_d1.AddHours(-1), 0.9m));
             var instrument = NewInstrument(usd, (s_d1.AddHours(-1), 100m));
@@ -442,7 +442,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_TheReferenceAndUsedCurrenciesAreNotDeletedAnUnusedOneIsWithItsHistory()
+        public void TheReferenceAndUsedCurrenciesAreNotDeletedAnUnusedOneIsWithItsHistory()
         {
             EnsureReferenceCurrency();
             var used = NewInstrument(NewCurrency()).Currency;
@@ -457,7 +457,7 @@ namespace Tests
         // ---------------------------------------- Holidays ----------------------------------------
 
         [Fact]
-        public void J30_HolidaysAreAddedAndClonedAndADuplicateDateIsRefused()
+        public void HolidaysAreAddedAndClonedAndADuplicateDateIsRefused()
         {
             DateTime lastYear = new DateTime(DateTime.Today.Year - 1, 5, 1);
             OnUi(async () =>
@@ -484,7 +484,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J31_AHolidayGroupOfAMarketIsNotDeletedAnUnusedOneIsWithItsHolidays()
+        public void AHolidayGroupOfAMarketIsNotDeletedAnUnusedOneIsWithItsHolidays()
         {
             var used = NewHolidayGroup();
             NewMarket(used);

@@ -19,7 +19,7 @@ using EntityUtils = ZaldeTia.Data.EntityUtils;
 namespace Tests
 {
     /// <summary>
-    /// Graph jobs (J19, J24, J32-J35): quick graphs from the row actions, the view's range buttons,
+    /// Graph jobs: quick graphs from the row actions, the view's range buttons,
     /// the editor's reorder and save, and the graph delete cascade, on one UI thread with a message loop.
     /// </summary>
     public class GraphTests
@@ -92,7 +92,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_PositionEarningsGraphAppliesTransactionsInDateOrder()
+        public void PositionEarningsGraphAppliesTransactionsInDateOrder()
         {
             var (currency, instrument) = NewInstrument((-25, 100m), (-15, 120m));
             var position = NewPosition(currency, instrument, (-20, 10m, 100m), (-10, 5m, 110m));
@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_J34_InstrumentPriceGraphAndItsWeekRange()
+        public void InstrumentPriceGraphAndItsWeekRange()
         {
             var (_, instrument) = NewInstrument((-20, 100m), (-10, 105m), (-2, 110m));
 
@@ -117,7 +117,7 @@ namespace Tests
         /// opened afresh.
         /// </summary>
         [Fact]
-        public void J34_PerIntervalEarningsRefreshedAfterAPriceChangeEqualAFreshGraph()
+        public void PerIntervalEarningsRefreshedAfterAPriceChangeEqualAFreshGraph()
         {
             var (currency, instrument) = NewInstrument((-6, 100m), (-4, 104m), (-2, 110m));
             var portfolio = NewPosition(currency, instrument, (-6, 10m, 100m)).Portfolio;
@@ -148,7 +148,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J32_J33_EditorMovesStoredSeriesUpAndSavesWithoutAskingAgain()
+        public void EditorMovesStoredSeriesUpAndSavesWithoutAskingAgain()
         {
             var (currency, instrument) = NewInstrument();
             var graph = NewGraph(currency, (EntityType.INSTRUMENT, instrument.Id), (EntityType.CURRENCY, currency.Id));
@@ -172,7 +172,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J35_DeleteGraphRemovesItsSeries()
+        public void DeleteGraphRemovesItsSeries()
         {
             var (currency, _) = NewInstrument();
             var graph = NewGraph(currency, (EntityType.CURRENCY, currency.Id));

@@ -14,7 +14,7 @@ using ZaldeTia.UI.Screen;
 namespace Tests
 {
     /// <summary>
-    /// Settings and download jobs (J36-J44, J22): the reference currency change and the background
+    /// Settings and download jobs: the reference currency change and the background
     /// downloader against the local stand-in service (tests/run starts it).
     /// </summary>
     public class SettingsDownloadTests
@@ -57,7 +57,7 @@ namespace Tests
         /// history runs out exactly at the last date of another currency.
         /// </summary>
         [Fact]
-        public void J36_ChangingTheReferenceRebasesEveryHistoryAndDisablesTheNewReferencesTasks()
+        public void ChangingTheReferenceRebasesEveryHistoryAndDisablesTheNewReferencesTasks()
         {
             EnsureReferenceCurrency();
             DateTime d1 = new(2001, 1, 1), d2 = new(2001, 1, 2);
@@ -78,7 +78,7 @@ namespace Tests
         /// it: the change reads every stored rate, not only the one that the first set saved.
         /// </summary>
         [Fact]
-        public void J36_FirstReferenceSetThenChangedInOneRunRebasesTheStoredRates()
+        public void FirstReferenceSetThenChangedInOneRunRebasesTheStoredRates()
         {
             DateTime d1 = new(2002, 1, 1), d2 = new(2002, 1, 2);
             var other = NewCurrency((d1, 3m), (d2, 6m));
@@ -118,11 +118,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// One Save of the Settings screen stores the currency and download defaults (J38, J39) and the
-        /// new password (J37), which the next login is pre-filled with.
+        /// One Save of the Settings screen stores the currency and download defaults and the
+        /// new password, which the next login is pre-filled with.
         /// </summary>
         [Fact]
-        public void J37_J38_J39_SettingsSaveStoresDefaultsAndTheNewPasswordIsRemembered()
+        public void SettingsSaveStoresDefaultsAndTheNewPasswordIsRemembered()
         {
             EnsureReferenceCurrency();
             var user = TestApp.App.LoggedUser;
@@ -151,7 +151,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_ImportBySearchSavesTheInstrumentWithItsDailyAndIntradayTasks()
+        public void ImportBySearchSavesTheInstrumentWithItsDailyAndIntradayTasks()
         {
             var market = MarketEntity.CreateNew().AsEditable().SetName("NASDAQ").SetTimeZone(TimeZoneInfo.Local).SetWorkingDays(new DaysSelector(DaysSelector.WEEK_DAYS));
             market.Save(s_dm);
@@ -192,7 +192,7 @@ namespace Tests
 
         /// <summary>Alpha Vantage's global settings control, as the plugin settings dialog shows and saves it.</summary>
         [Fact]
-        public void J40_PluginGlobalSettingsRefuseAnEmptyKeyAndAreStoredForThePlugin()
+        public void PluginGlobalSettingsRefuseAnEmptyKeyAndAreStoredForThePlugin()
         {
             var plugin = (IDownloaderPlugin)PluginManager.Instance.GetPlugin(PluginType.DOWNLOADER, "alphavantage")!;
             OnUi(() =>
@@ -215,7 +215,7 @@ namespace Tests
         /// StockData control takes the symbol, Save returns to the list, which shows the new task.
         /// </summary>
         [Fact]
-        public void J41_J42_NewTaskFromTheCurrencysTaskListIsSavedWithThePluginsSymbol()
+        public void NewTaskFromTheCurrencysTaskListIsSavedWithThePluginsSymbol()
         {
             var currency = NewCurrency();
             try
@@ -250,10 +250,10 @@ namespace Tests
 
         /// <summary>
         /// A daily StockData task run by the background downloader as after login, then once more as
-        /// "Run now" does (J43).
+        /// "Run now" does.
         /// </summary>
         [Fact]
-        public void J44_BackgroundDownloadFillsOpenAndCloseOfTradingDaysAndRunNowAddsNoDuplicates()
+        public void BackgroundDownloadFillsOpenAndCloseOfTradingDaysAndRunNowAddsNoDuplicates()
         {
             var stockData = PluginManager.Instance.GetPlugin(PluginType.DOWNLOADER, "stockdata")!;
             DownloaderPluginSettingsConfig.Instance.SavePluginConfig(stockData, JObject.Parse("{\"ApiKey\":\"demo\",\"ReferenceCurrencySymbol\":\"USD\"}"));

@@ -16,7 +16,7 @@ using ZaldeTia.UI.Widget;
 namespace Tests
 {
     /// <summary>
-    /// The shell and the dashboard (J02-J12) on the tests' database and UI thread.
+    /// The shell and the dashboard on the tests' database and UI thread.
     /// </summary>
     public class ShellTests
     {
