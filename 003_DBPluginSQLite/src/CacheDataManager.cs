@@ -227,18 +227,25 @@ namespace DBPlugin.SQLite
             }
         }
 
+        /// <summary>
+        /// A copy of the type's cached entities, taken under the lock so a list read never walks the
+        /// live dictionary while another thread changes it. First use of this type loads every row
+        /// from the child store with no filter and a max of -1, which means no limit. A type whose
+        /// store holds no rows stays empty, so the child store is asked again on each call.
+        /// </summary>
+        private Dictionary<EntityId, Entity> LoadedEntities<T>(Func<IEnumerable<T>> loadAll)
+            where T : Entity
+        {
+            var entities = GetEntitiesFromCache(typeof(T));
+            if (entities.Count == 0)
+                AddToCache(loadAll());
+            lock (_lock)
+                return new Dictionary<EntityId, Entity>(entities);
+        }
+
         public List<CurrencyHistoryEntity> GetCurrencyHistoryList(CurrencyHistoryEntity.Filters filters, CurrencyHistoryEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(CurrencyHistoryEntity));
-            // First use of this type: load every row from the child store with no filter and a max
-            // of -1, which means no limit. A type whose store holds no rows stays empty, so the
-            // child store is asked again on each call.
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.DESC, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetCurrencyHistoryList(null, 0, EntityOrder.DESC, -1));
             // With no filters, the whole cached set for this type is the starting point.
             IEnumerable<CurrencyHistoryEntity> result = entities.Values.Cast<CurrencyHistoryEntity>();
             if (filters is not null)
@@ -277,15 +284,9 @@ namespace DBPlugin.SQLite
 
         public List<CurrencyEntity> GetCurrencyList(CurrencyEntity.Filters filters, CurrencyEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(CurrencyEntity));
-            if (entities.Count == 0)
-            {
-                // Loads every currency with no filter and no limit; the order passed here does not
-                // matter because results are re-sorted below.
-                AddToCache(_childDataManager.GetCurrencyList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            // Loads every currency with no filter and no limit; the order passed here does not
+            // matter because results are re-sorted below.
+            var entities = LoadedEntities(() => _childDataManager.GetCurrencyList(null, 0, 0, -1));
             IEnumerable<CurrencyEntity> result = entities.Values.Cast<CurrencyEntity>();
             if (filters is not null)
             {
@@ -310,13 +311,7 @@ namespace DBPlugin.SQLite
 
         public List<DashboardEntity> GetDashboardList(DashboardEntity.Filters filters, DashboardEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(DashboardEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetDashboardList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetDashboardList(null, 0, 0, -1));
             IEnumerable<DashboardEntity> result = entities.Values.Cast<DashboardEntity>();
             if (filters is not null)
             {
@@ -338,13 +333,7 @@ namespace DBPlugin.SQLite
 
         public List<DownloaderTaskEntity> GetDownloaderTaskList(DownloaderTaskEntity.Filters filters, DownloaderTaskEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(DownloaderTaskEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetDownloaderTaskList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetDownloaderTaskList(null, 0, 0, -1));
             IEnumerable<DownloaderTaskEntity> result = entities.Values.Cast<DownloaderTaskEntity>();
 
             if (filters is not null)
@@ -374,13 +363,7 @@ namespace DBPlugin.SQLite
 
         public List<GraphEntity> GetGraphList(GraphEntity.Filters filters, GraphEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(GraphEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetGraphList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetGraphList(null, 0, 0, -1));
             IEnumerable<GraphEntity> result = entities.Values.Cast<GraphEntity>();
             if (filters is not null)
             {
@@ -402,13 +385,7 @@ namespace DBPlugin.SQLite
 
         public List<GraphSeriesEntity> GetGraphSeriesList(GraphSeriesEntity.Filters filters, GraphSeriesEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(GraphSeriesEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetGraphSeriesList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetGraphSeriesList(null, 0, 0, -1));
             IEnumerable<GraphSeriesEntity> result = entities.Values.Cast<GraphSeriesEntity>();
             if (filters is not null)
             {
@@ -435,13 +412,7 @@ namespace DBPlugin.SQLite
 
         public List<HolidayGroupEntity> GetHolidayGroupList(HolidayGroupEntity.Filters filters, HolidayGroupEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(HolidayGroupEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetHolidayGroupList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetHolidayGroupList(null, 0, 0, -1));
             IEnumerable<HolidayGroupEntity> result = entities.Values.Cast<HolidayGroupEntity>();
             if (filters is not null)
             {
@@ -463,15 +434,9 @@ namespace DBPlugin.SQLite
 
         public List<HolidayEntity> GetHolidayList(HolidayEntity.Filters filters, HolidayEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(HolidayEntity));
-            if (entities.Count == 0)
-            {
-                // The initial load requests date order, but the cached set is unordered and is
-                // sorted again below.
-                AddToCache(_childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.DATE, EntityOrder.ASC, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            // The initial load requests date order, but the cached set is unordered and is
+            // sorted again below.
+            var entities = LoadedEntities(() => _childDataManager.GetHolidayList(null, HolidayEntity.OrderBy.DATE, EntityOrder.ASC, -1));
             IEnumerable<HolidayEntity> result = entities.Values.Cast<HolidayEntity>();
             if (filters is not null)
             {
@@ -495,13 +460,7 @@ namespace DBPlugin.SQLite
 
         public List<InstrumentHistoryEntity> GetInstrumentHistoryList(InstrumentHistoryEntity.Filters filters, InstrumentHistoryEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(InstrumentHistoryEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.DESC, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetInstrumentHistoryList(null, 0, EntityOrder.DESC, -1));
             IEnumerable<InstrumentHistoryEntity> result = entities.Values.Cast<InstrumentHistoryEntity>();
             if (filters is not null)
             {
@@ -534,13 +493,7 @@ namespace DBPlugin.SQLite
         public List<InstrumentEntity> GetInstrumentList(InstrumentEntity.Filters filters, InstrumentEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
 
-            var entities = GetEntitiesFromCache(typeof(InstrumentEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetInstrumentList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetInstrumentList(null, 0, 0, -1));
             IEnumerable<InstrumentEntity> result = entities.Values.Cast<InstrumentEntity>();
             if (filters is not null)
             {
@@ -566,13 +519,7 @@ namespace DBPlugin.SQLite
 
         public List<MarketEntity> GetMarketList(MarketEntity.Filters filters, MarketEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(MarketEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetMarketList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetMarketList(null, 0, 0, -1));
             IEnumerable<MarketEntity> result = entities.Values.Cast<MarketEntity>();
             if (filters is not null)
             {
@@ -596,13 +543,7 @@ namespace DBPlugin.SQLite
         public List<PortfolioEntity> GetPortfolioList(PortfolioEntity.Filters filters, PortfolioEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
 
-            var entities = GetEntitiesFromCache(typeof(PortfolioEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetPortfolioList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetPortfolioList(null, 0, 0, -1));
             IEnumerable<PortfolioEntity> result = entities.Values.Cast<PortfolioEntity>();
             if (filters is not null)
             {
@@ -626,13 +567,7 @@ namespace DBPlugin.SQLite
         public List<PositionEntity> GetPositionList(PositionEntity.Filters filters, PositionEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
 
-            var entities = GetEntitiesFromCache(typeof(PositionEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetPositionList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetPositionList(null, 0, 0, -1));
             IEnumerable<PositionEntity> result = entities.Values.Cast<PositionEntity>();
             if (filters is not null)
             {
@@ -669,13 +604,7 @@ namespace DBPlugin.SQLite
         public List<TransactionEntity> GetTransactionList(TransactionEntity.Filters filters, TransactionEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
 
-            var entities = GetEntitiesFromCache(typeof(TransactionEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetTransactionList(null, 0, EntityOrder.DESC, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetTransactionList(null, 0, EntityOrder.DESC, -1));
             IEnumerable<TransactionEntity> result = entities.Values.Cast<TransactionEntity>();
             if (filters is not null)
             {
@@ -703,13 +632,7 @@ namespace DBPlugin.SQLite
 
         public List<WidgetEntity> GetWidgetList(WidgetEntity.Filters filters, WidgetEntity.OrderBy orderBy, EntityOrder order, int maxResults)
         {
-            var entities = GetEntitiesFromCache(typeof(WidgetEntity));
-            if (entities.Count == 0)
-            {
-                AddToCache(_childDataManager.GetWidgetList(null, 0, 0, -1));
-            }
-            lock (_lock)
-                entities = new Dictionary<EntityId, Entity>(entities);
+            var entities = LoadedEntities(() => _childDataManager.GetWidgetList(null, 0, 0, -1));
             IEnumerable<WidgetEntity> result = entities.Values.Cast<WidgetEntity>();
             if (filters is not null)
             {
