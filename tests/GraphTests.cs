@@ -12,6 +12,8 @@ using ZaldeTia.Data.EditableEntity;
 using ZaldeTia.UI;
 using ZaldeTia.UI.Component.MultiLevelDataGridView;
 using ZaldeTia.UI.Screen;
+using ZaldeTia.UI.Component;
+using ZaldeTia.UI.Updater;
 using ZaldeTia.UI.Widget;
 using ZaldeTia.UI.Widget.Graph;
 using EntityUtils = ZaldeTia.Data.EntityUtils;
@@ -169,6 +171,93 @@ namespace Tests
                 form.CloseForm();
             });
             Assert.Equal(new[] { EntityType.CURRENCY, EntityType.INSTRUMENT }, Series(graph).Select(s => s.EntityType).ToArray());
+        }
+
+        /// <summary>
+        /// Declining the settings-loss question of a type switch keeps the series, and Cancel with
+        /// an empty days field asks before closing.
+        /// </summary>
+        [Fact]
+        public void EditorKeepsSeriesOfADeclinedTypeSwitchAndAsksBeforeClosingWithNoDays()
+        {
+            var (currency, instrument) = NewInstrument();
+            var (otherCurrency, _) = NewInstrument();
+            var graph = NewGraph(currency, (EntityType.INSTRUMENT, instrument.Id));
+            OnUi(async () =>
+            {
+                var form = new FormBase(Rectangle.Empty, false);
+                form.Show();
+                var editor = new GraphEditorScreen(graph);
+                form.SwitchScreen(editor);
+                await Until(() => F<Button>(editor, "buttonSaveClose").Enabled && F<object>(editor, "_typeSettings") != null);
+                var currencies = F<ComboBox>(F<IGraphSettingsControl>(editor, "_typeSettings").UserControl, "comboBoxCurrency");
+                await Until(() => currencies.Items.Contains(otherCurrency));
+                currencies.SelectedItem = otherCurrency;
+
+                // Yes to removing the series, then No to losing the changed currency.
+                var answers = new Queue<DialogResult>(new[] { DialogResult.Yes, DialogResult.No });
+                var answered = new HashSet<Form>();
+                using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (_, _) =>
+                {
+                    var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && !answered.Contains(f));
+                    if (box == null || answers.Count == 0) return;
+                    answered.Add(box);
+                    box.DialogResult = answers.Dequeue();
+                };
+                timer.Start();
+                var types = F<ComboBox>(editor, "comboBoxType");
+                types.SelectedIndex = (int)GraphType.EARNINGS;
+                await Until(() => answers.Count == 0);
+                await Task.Delay(300);
+                Assert.Equal((int)GraphType.PRICE, types.SelectedIndex);
+                Assert.Equal(1, F<GraphSeriesDataGridFiller>(editor, "_dataGridFiller").RowCount);
+
+                currencies.SelectedItem = currency;
+                F<TextBox>(editor, "textBoxNumberOfDays").Text = "";
+                Assert.Equal("Do you want to save unsaved changes?", await ShellTests.Answer(DialogResult.No, async () => F<Button>(editor, "buttonCancel").PerformClick()));
+                await Until(() => form.CurrentScreen == null);
+                form.CloseForm();
+            });
+            Assert.Single(Series(graph));
+        }
+
+        /// <summary>
+        /// A loop still awaiting an update when the queue was cleared leaves once that update ends,
+        /// so the requests after the clear are handled one at a time by the new loop.
+        /// </summary>
+        [Fact]
+        public void UpdateQueueClearedDuringAnUpdateRunsLaterRequestsOneAtATime()
+        {
+            OnUi(async () =>
+            {
+                using var control = new Control();
+                _ = control.Handle;
+                var gates = new List<TaskCompletionSource<bool>>();
+                var handled = new List<DataChangedEventArgs>();
+                var queue = new DataUpdateQueue(control, async e =>
+                {
+                    var gate = new TaskCompletionSource<bool>();
+                    gates.Add(gate);
+                    await gate.Task;
+                    handled.Add(e);
+                });
+                var (first, second, third) = (new DataChangedEventArgs(), new DataChangedEventArgs(), new DataChangedEventArgs());
+                queue.Process(first);
+                await Until(() => gates.Count == 1);
+                queue.Clear();
+                queue.Process(second);
+                await Until(() => gates.Count == 2);
+                queue.Process(third);
+                gates[0].SetResult(true);
+                await Task.Delay(200);
+                Assert.Equal(2, gates.Count);
+                gates[1].SetResult(true);
+                await Until(() => gates.Count == 3);
+                gates[2].SetResult(true);
+                await Until(() => handled.Count == 3);
+                Assert.Equal(new[] { first, second, third }, handled);
+            });
         }
 
         [Fact]

@@ -250,10 +250,8 @@ namespace ZaldeTia.UI.Screen
             bool dateChanged = false;
             if (radioButtonLastXDays.Checked)
             {
-                // Called only after validation or with a loaded entity; Parse throws if the days
-                // field holds no number, so callers validate first when the last-N-days option is
-                // on.
-                dateChanged = _displayedEntity.RangeEnd.HasValue || double.Parse(textBoxNumberOfDays.Text) != _displayedEntity.RangeLength;
+                // A days field that holds no number counts as changed, so closing asks first.
+                dateChanged = _displayedEntity.RangeEnd.HasValue || !double.TryParse(textBoxNumberOfDays.Text, out var days) || days != _displayedEntity.RangeLength;
             }
             else if (radioButtonFromTo.Checked)
             {
@@ -452,6 +450,7 @@ namespace ZaldeTia.UI.Screen
                 // Price graphs take series of a different kind than the other types, so switching
                 // to or from PRICE with rows present needs every series removed; switching between
                 // two non-price types keeps them.
+                bool removeAllSeries = false;
                 if ((_selectedType == GraphType.PRICE || newType == GraphType.PRICE)
                     && _dataGridFiller!.RowCount > 0)
                 {
@@ -464,7 +463,9 @@ namespace ZaldeTia.UI.Screen
                         comboBoxType.SelectedItem = new TypeWrapper(_selectedType!.Value);
                         return;
                     }
-                    RemoveAllSeries();
+                    // Removed only once the settings-loss question below is answered too, so
+                    // declining it keeps the series.
+                    removeAllSeries = true;
                 }
 
                 if (_typeSettings.IsDataChanged())
@@ -476,6 +477,8 @@ namespace ZaldeTia.UI.Screen
                         return;
                     }
                 }
+                if (removeAllSeries)
+                    RemoveAllSeries();
 
                 // The settings control is built from the stored ConfigJson, so unsaved type
                 // settings are dropped with it.

@@ -25,6 +25,10 @@ internal class DataUpdateQueue : IDisposable {
     // to avoid spawning another one.
     private bool _running = false;
 
+    // Raised by Dispose, so a loop still awaiting an action when it was cleared leaves without
+    // touching the queue or the flag of a loop started after it.
+    private int _generation = 0;
+
     public DataUpdateQueue(Control control, Action<DataChangedEventArgs> updateAction) {
         _control = control;
         _action = updateAction;
@@ -44,8 +48,10 @@ internal class DataUpdateQueue : IDisposable {
         lock (_lock)
         {
             _queue.Clear();
-            // Resetting the flag makes a running loop stop after its current action.
+            // Resetting the flag lets a new request start a fresh loop; the running one stops after
+            // its current action.
             _running = false;
+            _generation++;
         }
     }
 
@@ -64,11 +70,13 @@ internal class DataUpdateQueue : IDisposable {
     // Runs the data update action on the queue.
     private async void Run() {
         DataChangedEventArgs args;
+        int generation;
         lock(_lock) {
             // A Run already looping picks up newly queued items, so a second Run must not start.
             if (_running || _queue.Count == 0) return;
             _running = true;
             args = _queue.Dequeue();
+            generation = _generation;
         }
 
         // The lock is not held while the action runs, so Process can enqueue meanwhile. Requests
@@ -83,6 +91,8 @@ internal class DataUpdateQueue : IDisposable {
             }
 
             lock (_lock) {
+                if (generation != _generation)
+                    return;
                 if (_queue.Count > 0) {
                     args = _queue.Dequeue();
                 } else {
