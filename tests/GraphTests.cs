@@ -149,6 +149,17 @@ namespace Tests
             });
         }
 
+        /// <summary>Opens the graph's editor in a new window and waits for it to load.</summary>
+        private static async Task<(FormBase, GraphEditorScreen)> OpenEditor(GraphEntity graph)
+        {
+            var form = new FormBase(Rectangle.Empty, false);
+            form.Show();
+            var editor = new GraphEditorScreen(graph);
+            form.SwitchScreen(editor);
+            await Until(() => F<Button>(editor, "buttonSaveClose").Enabled && F<object>(editor, "_typeSettings") != null);
+            return (form, editor);
+        }
+
         [Fact]
         public void EditorMovesStoredSeriesUpAndSavesWithoutAskingAgain()
         {
@@ -156,11 +167,7 @@ namespace Tests
             var graph = NewGraph(currency, (EntityType.INSTRUMENT, instrument.Id), (EntityType.CURRENCY, currency.Id));
             OnUi(async () =>
             {
-                var form = new FormBase(Rectangle.Empty, false);
-                form.Show();
-                var editor = new GraphEditorScreen(graph);
-                form.SwitchScreen(editor);
-                await Until(() => F<Button>(editor, "buttonSaveClose").Enabled && F<object>(editor, "_typeSettings") != null);
+                var (form, editor) = await OpenEditor(graph);
                 await Task.Delay(300);
                 F<MultiLevelDataGridView>(editor, "multiLevelDataGridViewSeries").SelectedIndices = new[] { 1 };
                 F<Button>(editor, "buttonUp").PerformClick();
@@ -185,11 +192,7 @@ namespace Tests
             var graph = NewGraph(currency, (EntityType.INSTRUMENT, instrument.Id));
             OnUi(async () =>
             {
-                var form = new FormBase(Rectangle.Empty, false);
-                form.Show();
-                var editor = new GraphEditorScreen(graph);
-                form.SwitchScreen(editor);
-                await Until(() => F<Button>(editor, "buttonSaveClose").Enabled && F<object>(editor, "_typeSettings") != null);
+                var (form, editor) = await OpenEditor(graph);
                 var currencies = F<ComboBox>(F<IGraphSettingsControl>(editor, "_typeSettings").UserControl, "comboBoxCurrency");
                 await Until(() => currencies.Items.Contains(otherCurrency));
                 currencies.SelectedItem = otherCurrency;
